@@ -1,5 +1,8 @@
 using CalroVex.PrismUtility;
 using CalroVex.MercuryCommonViewModels.ViewModel;
+using CalibrationViewModels = CalroVex.MercuryCommonViewModels.ViewModel.CalibrationViewModels;
+using GDMControl = CalroVex.MercuryCommonViewModels.ViewModel.GDMControl;
+using Scheduling = CalroVex.MercuryCommonViewModels.ViewModel.Scheduling;
 
 namespace CalroVex.MercuryCommonViewModels
 {

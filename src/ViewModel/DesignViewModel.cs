@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows.Input;
 using Microsoft.Win32;
 using Prism.Services.Dialogs;
-using CalroVex.InstrumentMercury.Interfaces;
 using CalroVex.InstrumentSupport;
 using CalroVex.MercuryCommonApplicationService;
 using CalroVex.MercuryCommonNotificationService;
@@ -19,8 +18,6 @@ using System.Linq;
 using CalroVex.CommonComponents.General;
 using CalroVex.MercuryCommonSchedulingService;
 using CalroVex.PublicInterfaces.Guardian;
-using Prism.Mvvm;
-using LanroVio.MercuryController;
 
 namespace CalroVex.MercuryCommonViewModels.ViewModel
 {

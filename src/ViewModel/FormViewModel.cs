@@ -18,7 +18,6 @@ using CalroVex.MercuryCommonNotificationService;
 using CalroVex.MercuryCommonTestService;
 using CalroVex.MercuryCommonTestService.Model;
 using CalroVex.MercuryCommonTestService.Model.Enums;
-using CalroVex.Mercury;
 using CalroVex.PrismUtility;
 using CalroVex.PublicInterfaces.Guardian;
 using CalroVex.ThermalResources.Properties;

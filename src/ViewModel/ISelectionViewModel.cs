@@ -5,7 +5,6 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
     using System.ComponentModel;
     using System.Windows;
     using System.Windows.Input;
-    using CalroVex.AppCommonPublicInterfaces.Core;
     using CalroVex.InstrumentSupport;
     using CalroVex.MercuryCommonExecutionService;
     using CalroVex.PrismUtility;

@@ -1,6 +1,5 @@
 using Infragistics.Win.UltraWinGauge;
 using Prism.Commands;
-using Prism.Mvvm;
 using Prism.Services.Dialogs;
 using System;
 using System.Collections.Generic;
@@ -17,7 +16,6 @@ using CalroVex.MercuryCommonSignalsService;
 using CalroVex.MercuryCommonTestService;
 using CalroVex.MercuryCommonTestService.Enums;
 using CalroVex.MercuryCommonTestService.Model;
-using CalroVex.MercuryCommonTestService.ViewModels;
 using CalroVex.PrismUtility;
 using CalroVex.ThermalResources.Properties;
 
@@ -348,7 +346,7 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
                 case "Modulation":
                     // The three preset groups act only when the user level is not Service. At
                     // Service level these buttons do nothing except refresh the view.
-                    if (Model.ApplicationService.UserLevel != ApplicationUserLevel.Service)
+                    if (Model.ApplicationService.UserLevel != UserLevel.ServiceEngineer)
                     {
                         // Membership comes from display text, so only signals already in the extra
                         // list can be matched.
@@ -361,7 +359,7 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
                     break;
 
                 case "MultiSample":
-                    if (Model.ApplicationService.UserLevel != ApplicationUserLevel.Service)
+                    if (Model.ApplicationService.UserLevel != UserLevel.ServiceEngineer)
                     {
                         List<int> predefinedList = new List<int>();
                         // Builds ids 310 to 578, plus 582 to 584, capped by the instrument's
@@ -393,7 +391,7 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
                     break;
 
                 case "FilterConstants":
-                    if (Model.ApplicationService.UserLevel != ApplicationUserLevel.Service)
+                    if (Model.ApplicationService.UserLevel != UserLevel.ServiceEngineer)
                     {
                         List<int> predefinedList = new List<int>();
                         // A fixed block of 12 ids, 470 to 481. Each one present in the extra list

@@ -19,7 +19,6 @@ using CalroVex.MercuryCommonSignalsService;
 using CalroVex.MercuryCommonUnitsService;
 using CalroVex.MercuryCommonViewModels.Shared;
 using CalroVex.MercuryCommonViewModels.Utilities;
-using CalroVex.MercuryCommonViewModels.View;
 using CalroVex.PrismUtility;
 using CalroVex.ThermalResources.Properties;
 using CalroVex.Utils.MainApp;
@@ -351,7 +350,7 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
                                 else
                                 {
                                     var value = status.SignalList[signal.EnumId - 1];
-                                    _signalsService.Converter.FromDisplay(variable, ref value);
+                                    _signalsService.Converter.ToDisplay(variable, ref value);
                                     Signals[i].Value = _signalsService.Formatter.Format(Preferences, variable, value);
                                     Signals[i].Units = variable.Units;
                                 }

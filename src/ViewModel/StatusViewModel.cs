@@ -1,9 +1,7 @@
 using CalroVex.CommonComponents.Variables;
 using CalroVex.InstrumentSupport;
-using CalroVex.InstrumentSupport.Data.Interfaces;
 using CalroVex.InstrumentMercuryTypes.Statuses;
 using CalroVex.MercuryCommonExecutionService;
-using CalroVex.MercuryCommonExecutionService.DataClasses;
 using CalroVex.MercuryCommonTestService;
 using CalroVex.MercuryCommonUnitsService;
 using CalroVex.MercuryCommonViewModels.ViewService;
@@ -183,7 +181,7 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
                     {
                         // A paused user-input segment has no meaningful countdown, so a waiting
                         // message is shown instead.
-                        if (ExecutionService.CurrentSegment.Type == Enums.SegmentType.UserInput &&
+                        if (ExecutionService.CurrentSegment.Type == MercuryCommonTestService.Enums.SegmentType.UserInput &&
                         ((IPausableSegment)ExecutionService.CurrentSegment).IsPaused)
                         {
                             return Resources.WaitingForUser;

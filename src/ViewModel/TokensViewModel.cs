@@ -53,7 +53,7 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
 
             // The cell serial number field is added only for TGADSC instruments and only when the
             // user level is ServiceEngineer or lower in the enum order.
-            if (((IMercuryInstrumentBase)Model.InstrumentService).GetInstrumentType == MercuryInstrumentTypes.TGADSC && Model.ApplicationService.UserLevel <= UserLevels.ServiceEngineer)
+            if (((IMercuryInstrumentBase)Model.InstrumentService).GetInstrumentType == MercuryInstrumentTypes.TGADSC && Model.ApplicationService.UserLevel <= UserLevel.ServiceEngineer)
             {
                 Tokens.Add(Resources.CellSerialNumber1);
             }

@@ -7,9 +7,6 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel.CalibrationViewModels
     using CalroVex.MercuryCommonApplicationService;
     using CalroVex.MercuryCommonCalibrationService;
     using CalroVex.PrismUtility;
-    using CalroVex.TAResourcesXAML.Resources.Enums;
-    using CalroVex.TAUIComponents;
-    using CalroVex.TAUIComponents.SupportClasses.ViewModelBase;
     using CalroVex.InstrumentSupport;
     #endregion
 

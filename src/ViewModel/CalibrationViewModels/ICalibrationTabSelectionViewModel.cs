@@ -8,8 +8,6 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel.CalibrationViewModels
     using CalroVex.MercuryCommonCalibrationService;
     using CalroVex.PrismUtility;
     using CalroVex.TAResourcesXAML;
-    using CalroVex.TAUIComponents;
-    using CalroVex.TAUIComponents.SupportClasses.ViewModelBase;
     #endregion
 
     /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
-using Prism.Mvvm;
 using CalroVex.InstrumentSupport;
 using CalroVex.MercuryCommonApplicationService;
 using CalroVex.MercuryCommonNotificationService;

@@ -1,0 +1,16 @@
+namespace CalroVex.MercuryCommonViewModels.ViewModel.CalibrationViewModels
+{
+    #region Client Services
+    using System;
+    using System.ComponentModel;
+    using CalroVex.PrismUtility;
+    using CalroVex.MercuryCommonCalibrationService;
+    #endregion
+
+    /// <summary>
+    /// Contract for the service calibration tab, bound to an ICalibrationService.
+    /// </summary>
+    public interface IServiceTabViewModel : IViewModel<ICalibrationService>, INotifyPropertyChanged, IDisposable
+    {
+    }
+}
