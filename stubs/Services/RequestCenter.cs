@@ -57,14 +57,6 @@ namespace RequestCenter
             }
         }
 
-        public void UnregisterHandler(IRequestHandler handler)
-        {
-            lock (_lock)
-            {
-                _handlers.Remove(handler);
-            }
-        }
-
         /// <summary>
         /// Gives the request to the handlers in registration order until one returns true; returns
         /// whether one did.

@@ -103,13 +103,6 @@ namespace CalroVex.CommonComponents.Variables
             { UnitQuantity.Percent, new[] { new Unit("%", 1) } },
         };
 
-        /// <summary>Names of the units a quantity can be shown in, base unit first.</summary>
-        public static IEnumerable<string> UnitsOf(UnitQuantity quantity)
-        {
-            foreach (var unit in Units[quantity])
-                yield return unit.Name;
-        }
-
         public static bool IsUnitOf(UnitQuantity quantity, string units)
         {
             return Find(quantity, units) != null;
