@@ -39,7 +39,9 @@ namespace Example
                     {
                         inner = inner.InnerException;
                     }
-                    result = $"not constructed here ({inner.GetType().Name}: {inner.Message})";
+                    result = inner.Message.Contains("PresentationFramework") || inner.Message.Contains("PresentationCore")
+                        ? "not constructed here: needs WPF, which Mono lacks"
+                        : $"not constructed ({inner.GetType().Name}: {inner.Message})";
                 }
                 Console.WriteLine($"{registration.RegisteredType.Name} -> {result}");
             }

@@ -66,6 +66,7 @@ namespace Tests
             Assert.Equal(BlendingChannelSelectionEnum.GasC, panel.GasBSelection);
 
             panel.GasASelection = BlendingChannelSelectionEnum.GasD;
+            LetEchoesRun();
             Assert.True(panel.GasAisValid);
             Assert.Equal(BlendingChannelSelectionEnum.GasD, Blending.PrimaryGas);
 
@@ -76,6 +77,7 @@ namespace Tests
 
             // Moving A away clears the conflict and sends the waiting B as well.
             panel.GasASelection = BlendingChannelSelectionEnum.GasB;
+            LetEchoesRun();
             Assert.True(panel.GasAisValid && panel.GasBisValid);
             Assert.Equal(BlendingChannelSelectionEnum.GasB, Blending.PrimaryGas);
             Assert.Equal(BlendingChannelSelectionEnum.GasD, Blending.SecondaryGas);
@@ -126,5 +128,9 @@ namespace Tests
 
         // The panels handle model events on pool threads.
         private static bool Eventually(Func<bool> condition) => SpinWait.SpinUntil(condition, 5000);
+
+        // The panel echoes each model change back into its selections on a pool thread; a late
+        // echo would otherwise undo the next selection.
+        private static void LetEchoesRun() => Thread.Sleep(200);
     }
 }

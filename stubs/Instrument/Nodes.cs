@@ -2,6 +2,7 @@
 // the instrument's modules (nodes). Versions are state the host sets; an upgrade sends nothing
 // anywhere, it answers from its input and records the new version.
 using System;
+using System.Threading.Tasks;
 using CalroVex.InstrumentSupport;
 
 namespace CalroVex.InstrumentMercury
@@ -101,7 +102,7 @@ namespace CalroVex.InstrumentMercury.Nodes
         /// <summary>
         /// No file (null or empty) gives MissingFile, no version gives VersionNotFound, an offline
         /// node gives Offline; otherwise the version is recorded and InstallComplete is answered.
-        /// The callback runs before this method returns.
+        /// As from a device, the answer comes later, on another thread.
         /// </summary>
         public void Upgrade(byte[] file, string version, Action<IMercuryNode, MercuryNodeUpgradeStatus> callback)
         {
@@ -124,7 +125,7 @@ namespace CalroVex.InstrumentMercury.Nodes
                 status = MercuryNodeUpgradeStatus.InstallComplete;
             }
 
-            callback?.Invoke(this, status);
+            Task.Run(() => callback?.Invoke(this, status));
         }
     }
 }
