@@ -6,6 +6,7 @@ using CalroVex.InstrumentMercury.Nodes;
 using CalroVex.InstrumentSupport;
 using CalroVex.MercuryCommonApplicationService;
 using CalroVex.MercuryCommonViewModels.ViewModel;
+using CalroVex.SystemWindowsForms;
 using Prism.Services.Dialogs;
 using Xunit;
 
@@ -65,9 +66,25 @@ namespace Tests
             Assert.Equal(3, _closed);
         }
 
-        private IFirmwareUpgradeViewModel Open()
+        [Fact]
+        public void ADowngradeInstallsNothingUnlessTheUserAgrees()
         {
-            Application.SetFirmware(FirmwareManifest.Load(Folder), new Dictionary<string, string> { { "Cortex", "1.0" }, { "Furnace", "2.0" }, { "driver", "4.0" } });
+            var answer = DialogResult.No;
+            Application.MessageBoxAnswer = (caption, text, buttons, icon) => answer;
+            var dialog = Open("1.2");
+            dialog.BeginUpgradeCommand.Execute(null);
+            Assert.Equal("1.2", Instrument.CortexNode.Version);
+            Assert.Equal("Install", dialog.InstallButtonText);
+
+            answer = DialogResult.Yes;
+            dialog.BeginUpgradeCommand.Execute(null);
+            SelectionAndSignalTests.WaitFor(() => Instrument.CortexNode.Version == "1.1");
+        }
+
+        private IFirmwareUpgradeViewModel Open(string cortexVersion = "1.0")
+        {
+            Instrument.CortexNode.Version = cortexVersion;
+            Application.SetFirmware(FirmwareManifest.Load(Folder), new Dictionary<string, string> { { "Cortex", cortexVersion }, { "Furnace", "2.0" }, { "driver", "4.0" } });
             Resolve<IDialogService>().ShowDialog("FirmwareUpgradeDialog", new DialogParameters("title=Firmware"), result => _closed++);
             return Resolve<IFirmwareUpgradeViewModel>();
         }

@@ -3,11 +3,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using CalroVex.CommonComponents.Variables;
 using CalroVex.InstrumentMercuryTypes.Statuses;
 using CalroVex.InstrumentSupport;
 using CalroVex.MercuryCommonApplicationService;
 using CalroVex.MercuryCommonTestService;
 using CalroVex.MercuryCommonViewModels.ViewModel;
+using CalroVex.Utils.MainApp;
 using Prism.Regions;
 using Unity;
 using Xunit;
@@ -56,6 +58,27 @@ namespace Tests
             ((MercuryTransducer)Instrument.Transducer).BalanceState = BalanceStates.Stabilizing;
             Instrument.CortexNode.RealTimeSignalsStatus = new MercuryRealTimeSignalsStatus(new[] { 25.5f, 3.25f });
             WaitFor(() => grid.Signals[2].Value == "25.50" && grid.Signals[3].Value == "#3.2500");
+        }
+
+        [Fact]
+        public void SignalGridShowsRawValuesBelowSupervisorConvertedOnesOtherwiseAndMarksMissingOnes()
+        {
+            var preferences = MainApp.VariablesHandler.VariablePreferences;
+            preferences.SetDisplayUnits(UnitQuantity.Temperature, "°F");
+            try
+            {
+                var grid = LoadGrid(1, 2);
+                Instrument.CortexNode.RealTimeSignalsStatus = new MercuryRealTimeSignalsStatus(new[] { 100f });
+                WaitFor(() => grid.Signals[0].Value == "212.00" && grid.Signals[0].Units == "°F" && grid.Signals[1].Value == "?");
+
+                Application.UserLevel = UserLevel.Advanced;
+                Instrument.CortexNode.RealTimeSignalsStatus = new MercuryRealTimeSignalsStatus(new[] { 100.125f });
+                WaitFor(() => grid.Signals[0].Value == "100.125" && grid.Signals[0].Units == "°C");
+            }
+            finally
+            {
+                preferences.SetDisplayUnits(UnitQuantity.Temperature, "°C");
+            }
         }
 
         [Fact]
