@@ -26,7 +26,6 @@ namespace Prism.Services.Dialogs
     /// <summary>What a dialog reports when it closes.</summary>
     public interface IDialogResult
     {
-        IDialogParameters Parameters { get; }
     }
 
     /// <summary>A view model that can be shown as a dialog by the dialog service.</summary>

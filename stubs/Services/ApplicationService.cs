@@ -115,9 +115,6 @@ namespace CalroVex.MercuryCommonApplicationService
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        /// <summary>Raised by <see cref="CloseApp"/>; the host closes its window.</summary>
-        public event EventHandler CloseRequested;
-
         /// <summary>Root folder of every path the service hands out; created when set.</summary>
         public string DataFolder
         {
@@ -242,7 +239,6 @@ namespace CalroVex.MercuryCommonApplicationService
         public void CloseApp()
         {
             IsCloseRequested = true;
-            CloseRequested?.Invoke(this, EventArgs.Empty);
         }
 
         public void SetTriosViewContext(string context)

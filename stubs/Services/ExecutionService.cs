@@ -55,9 +55,6 @@ namespace CalroVex.MercuryCommonExecutionService
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        /// <summary>Raised with each segment that ends (by the instrument or by Skip).</summary>
-        public event EventHandler<ISegment> SegmentEnded;
-
         public ITest CurrentTest
         {
             get => _currentTest;
@@ -113,7 +110,6 @@ namespace CalroVex.MercuryCommonExecutionService
 
             var next = _segments.IndexOf(ended) + 1;
             CurrentSegment = next < _segments.Count ? _segments[next] : null;
-            SegmentEnded?.Invoke(this, ended);
             if (CurrentSegment == null)
             {
                 ProcedureRunStatus = MercuryProcedureRunStatus.Complete;

@@ -86,9 +86,6 @@ namespace CalroVex.MercuryCommonNotificationService
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        /// <summary>Raised for every message logged.</summary>
-        public event EventHandler<NotificationMessage> MessageLogged;
-
         /// <summary>A copy of the messages logged so far, oldest first.</summary>
         public IReadOnlyList<NotificationMessage> Messages
         {
@@ -140,7 +137,6 @@ namespace CalroVex.MercuryCommonNotificationService
             }
 
             Trace.WriteLine(line, "Notification");
-            MessageLogged?.Invoke(this, message);
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Messages)));
         }
     }

@@ -1,5 +1,5 @@
 // Stand-in for the maker's general components library (outside code, not available): the user's
-// unit and number-format preferences, a small working replacement.
+// unit preferences, a small working replacement.
 using System;
 using System.Collections.Generic;
 using CalroVex.CommonComponents.Variables;
@@ -7,7 +7,7 @@ using CalroVex.CommonComponents.Variables;
 namespace CalroVex.CommonComponents.General
 {
     /// <summary>
-    /// Which units each quantity is shown in and how many digits a value is shown with.
+    /// Which units each quantity is shown in.
     /// </summary>
     public interface IVariablePreferences
     {
@@ -15,16 +15,6 @@ namespace CalroVex.CommonComponents.General
 
         /// <summary>Chooses the display units of a quantity; they must be one of its units.</summary>
         void SetDisplayUnits(UnitQuantity quantity, string units);
-
-        /// <summary>Decimal places for a variable: the user's choice, else the variable's own.</summary>
-        int GetDecimalPlaces(IVariableDisplay variable);
-
-        void SetDecimalPlaces(Guid variableId, int decimalPlaces);
-
-        /// <summary>When true, values are shown with SignificantDigits digits instead of decimal places.</summary>
-        bool UseSignificantDigits { get; set; }
-
-        int SignificantDigits { get; set; }
     }
 
     public class VariablePreferences : IVariablePreferences
@@ -40,8 +30,6 @@ namespace CalroVex.CommonComponents.General
             { UnitQuantity.Percent, "%" },
         };
 
-        private readonly Dictionary<Guid, int> _decimalPlaces = new Dictionary<Guid, int>();
-
         public string GetDisplayUnits(UnitQuantity quantity)
         {
             lock (_units)
@@ -55,23 +43,5 @@ namespace CalroVex.CommonComponents.General
             lock (_units)
                 _units[quantity] = units;
         }
-
-        public int GetDecimalPlaces(IVariableDisplay variable)
-        {
-            lock (_decimalPlaces)
-                return _decimalPlaces.TryGetValue(variable.Id, out var places) ? places : variable.DecimalPlaces;
-        }
-
-        public void SetDecimalPlaces(Guid variableId, int decimalPlaces)
-        {
-            if (decimalPlaces < 0)
-                throw new ArgumentOutOfRangeException(nameof(decimalPlaces));
-            lock (_decimalPlaces)
-                _decimalPlaces[variableId] = decimalPlaces;
-        }
-
-        public bool UseSignificantDigits { get; set; }
-
-        public int SignificantDigits { get; set; } = 5;
     }
 }

@@ -55,7 +55,7 @@ namespace CalroVex.MercuryCommonSignalsService
         /// <summary>The current value in display units, formatted by the preferences, without units.</summary>
         public override string ToString()
         {
-            return Handler.Format(VariableDisplay, Handler.ToDisplay(VariableDisplay, Value, Preferences), Preferences);
+            return Handler.Format(VariableDisplay, Handler.ToDisplay(VariableDisplay, Value, Preferences));
         }
     }
 
@@ -101,14 +101,13 @@ namespace CalroVex.MercuryCommonSignalsService
         }
     }
 
-    /// <summary>Formats display-unit values of a variable by preferences.</summary>
+    /// <summary>Formats display-unit values of a variable.</summary>
     public class VariableFormatter
     {
-        /// <summary>Formats a value already in display units; null preferences use the variable's.</summary>
+        /// <summary>Formats a value already in display units, with the variable's decimal places.</summary>
         public string Format(IVariablePreferences preferences, IMercuryVariable variable, double value)
         {
-            var prefs = preferences ?? variable.Preferences;
-            return variable.Handler.Format(variable.VariableDisplay, value, prefs);
+            return variable.Handler.Format(variable.VariableDisplay, value);
         }
     }
 

@@ -35,7 +35,7 @@ namespace CalroVex.MercuryCommonUnitsService
         public string ConvertToDisplay(IVariableDisplay variable, double value, bool isDelta = false, int decimalPlaces = 0)
         {
             var handler = Handler;
-            return handler.Format(variable, handler.ToDisplay(variable, value, null, isDelta), null, decimalPlaces);
+            return handler.Format(variable, handler.ToDisplay(variable, value, null, isDelta), decimalPlaces);
         }
 
         public string GetDisplayUnits(Guid displayId)

@@ -169,7 +169,7 @@ namespace CalroVex.CommonComponents.Variables
         /// preferences ask for them, otherwise by decimal places. A decimalPlaces above 0 overrides
         /// the preferences.
         /// </summary>
-        string Format(IVariableDisplay variable, double value, IVariablePreferences preferences = null, int decimalPlaces = 0);
+        string Format(IVariableDisplay variable, double value, int decimalPlaces = 0);
     }
 
     public class VariablesHandler : IVariablesHandler
@@ -240,31 +240,13 @@ namespace CalroVex.CommonComponents.Variables
             return UnitTable.FromBase(variable.Quantity, variable.BaseUnits, inQuantityBase, isDelta);
         }
 
-        public string Format(IVariableDisplay variable, double value, IVariablePreferences preferences = null, int decimalPlaces = 0)
+        public string Format(IVariableDisplay variable, double value, int decimalPlaces = 0)
         {
-            var prefs = preferences ?? VariablePreferences;
             if (double.IsNaN(value) || double.IsInfinity(value))
                 return value.ToString(CultureInfo.CurrentCulture);
             if (decimalPlaces > 0)
                 return value.ToString("F" + decimalPlaces, CultureInfo.CurrentCulture);
-            if (prefs.UseSignificantDigits)
-                return FormatSignificant(value, prefs.SignificantDigits);
-            return value.ToString("F" + prefs.GetDecimalPlaces(variable), CultureInfo.CurrentCulture);
-        }
-
-        /// <summary>Rounds to the given number of significant digits, e.g. 1234.5 to 4 gives "1235".</summary>
-        private static string FormatSignificant(double value, int digits)
-        {
-            if (digits < 1)
-                digits = 1;
-            if (value == 0)
-                return 0.0.ToString("F" + (digits - 1), CultureInfo.CurrentCulture);
-            int magnitude = (int)Math.Floor(Math.Log10(Math.Abs(value)));
-            int decimals = digits - 1 - magnitude;
-            if (decimals >= 0)
-                return Math.Round(value, Math.Min(decimals, 15)).ToString("F" + decimals, CultureInfo.CurrentCulture);
-            double scale = Math.Pow(10, -decimals);
-            return (Math.Round(value / scale) * scale).ToString("F0", CultureInfo.CurrentCulture);
+            return value.ToString("F" + variable.DecimalPlaces, CultureInfo.CurrentCulture);
         }
     }
 
