@@ -32,27 +32,16 @@ namespace Prism.Regions
 
     /// <summary>
     /// Region manager stand-in. A region comes into being when first named. Navigating to a view
-    /// name makes the view registered under that name (or, if none is, the name itself) the
-    /// region's only active view.
+    /// name makes that name the region's only active view (the views are the host's, not here).
     /// </summary>
     public class RegionManager : IRegionManager, IRegionCollection
     {
         private readonly object _lock = new object();
         private readonly Dictionary<string, Region> _regions = new Dictionary<string, Region>();
-        private readonly Dictionary<string, object> _views = new Dictionary<string, object>();
 
         public IRegionCollection Regions => this;
 
         public IRegion this[string regionName] => GetRegion(regionName);
-
-        /// <summary>Registers the view object that navigating to <paramref name="viewName"/> activates.</summary>
-        public void RegisterView(string viewName, object view)
-        {
-            lock (_lock)
-            {
-                _views[viewName] = view ?? throw new ArgumentNullException(nameof(view));
-            }
-        }
 
         public void RequestNavigate(string regionName, string source)
         {
@@ -62,8 +51,7 @@ namespace Prism.Regions
             }
             lock (_lock)
             {
-                object view = _views.TryGetValue(source, out object registered) ? registered : source;
-                GetRegion(regionName).Active = view;
+                GetRegion(regionName).Active = source;
             }
         }
 
