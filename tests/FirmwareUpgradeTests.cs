@@ -35,14 +35,14 @@ namespace Tests
             Assert.Equal(new[] { "Cortex", "Furnace", "Driver" }, dialog.UpgradeItems.Select(i => i.LocalizedName));
 
             dialog.BeginUpgradeCommand.Execute(null);
-            SelectionAndSignalTests.WaitFor(() => dialog.HasErrors);
+            WaitFor(() => dialog.HasErrors);
             Assert.Equal(MercuryNodeUpgradeStatus.Offline, dialog.UpgradeItems[1].Status);
             Assert.Equal("Retry", dialog.InstallButtonText);
             Assert.Equal("Close application", dialog.CloseButtonText);
 
             _furnace.IsOnline = true;
             dialog.BeginUpgradeCommand.Execute(null);
-            SelectionAndSignalTests.WaitFor(() => dialog.CloseButtonText == "Close");
+            WaitFor(() => dialog.CloseButtonText == "Close");
             Assert.Equal("2.1", _furnace.Version);
             dialog.CloseButtonPress.Execute(null);
             Assert.False(Application.Upgrading || Instrument.IsUpgrading);
@@ -78,7 +78,7 @@ namespace Tests
 
             answer = DialogResult.Yes;
             dialog.BeginUpgradeCommand.Execute(null);
-            SelectionAndSignalTests.WaitFor(() => Instrument.CortexNode.Version == "1.1");
+            WaitFor(() => Instrument.CortexNode.Version == "1.1");
         }
 
         private IFirmwareUpgradeViewModel Open(string cortexVersion = "1.0")

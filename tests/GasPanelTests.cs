@@ -121,14 +121,12 @@ namespace Tests
             Blending.PrimaryGasPercent = 80;
             Blending.PrimaryGas = BlendingChannelSelectionEnum.GasB;
 
-            Assert.True(Eventually(() => panel.GDMFlowControlInput.Value == "120"));
-            Assert.True(Eventually(() => panel.GDMPercentBControlInput.Value == "20"));
-            Assert.True(Eventually(() => panel.GasASelection == BlendingChannelSelectionEnum.GasB));
+            WaitFor(() => panel.GDMFlowControlInput.Value == "120");
+            WaitFor(() => panel.GDMPercentBControlInput.Value == "20");
+            WaitFor(() => panel.GasASelection == BlendingChannelSelectionEnum.GasB);
         }
 
         // The panels handle model events on pool threads.
-        private static bool Eventually(Func<bool> condition) => SpinWait.SpinUntil(condition, 5000);
-
         // The panel echoes each model change back into its selections on a pool thread; a late
         // echo would otherwise undo the next selection.
         private static void LetEchoesRun() => Thread.Sleep(200);

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using Unity;
 using Xunit;
 
@@ -22,6 +23,12 @@ namespace Tests
         }
 
         protected T Resolve<T>() => Container.Resolve<T>();
+
+        /// <summary>Waits for work the view models do on pool threads, failing after ten seconds.</summary>
+        protected static void WaitFor(Func<bool> condition)
+        {
+            Assert.True(SpinWait.SpinUntil(condition, 10000), "Timed out waiting for the view model.");
+        }
 
         public void Dispose()
         {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using CalroVex.CommonComponents.Variables;
 using CalroVex.InstrumentMercuryTypes.Statuses;
 using CalroVex.InstrumentSupport;
@@ -116,15 +115,5 @@ namespace Tests
         }
 
         private static int[] Ticked(SignalViewModel grid) => grid.Signals.Where(s => s.SelectedCheckBox).Select(s => s.EnumId).ToArray();
-
-        internal static void WaitFor(Func<bool> condition)
-        {
-            var deadline = DateTime.UtcNow.AddSeconds(10);
-            while (!condition())
-            {
-                Assert.True(DateTime.UtcNow < deadline, "Timed out waiting for the view model.");
-                Thread.Sleep(10);
-            }
-        }
     }
 }
