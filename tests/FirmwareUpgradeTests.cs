@@ -35,17 +35,20 @@ namespace Tests
             Assert.Equal(new[] { "Cortex", "Furnace", "Driver" }, dialog.UpgradeItems.Select(i => i.LocalizedName));
 
             dialog.BeginUpgradeCommand.Execute(null);
-            WaitFor(() => dialog.HasErrors);
+            WaitFor(() => !Instrument.IsUpgrading);
+            Assert.True(dialog.HasErrors);
             Assert.Equal(MercuryNodeUpgradeStatus.Offline, dialog.UpgradeItems[1].Status);
             Assert.Equal("Retry", dialog.InstallButtonText);
             Assert.Equal("Close application", dialog.CloseButtonText);
 
             _furnace.IsOnline = true;
             dialog.BeginUpgradeCommand.Execute(null);
-            WaitFor(() => dialog.CloseButtonText == "Close");
+            WaitFor(() => !Instrument.IsUpgrading);
+            Assert.Equal("Close", dialog.CloseButtonText);
+            Assert.False(dialog.HasErrors);
             Assert.Equal("2.1", _furnace.Version);
             dialog.CloseButtonPress.Execute(null);
-            Assert.False(Application.Upgrading || Instrument.IsUpgrading);
+            Assert.False(Application.Upgrading);
             Assert.Equal(1, _closed);
         }
 
@@ -78,7 +81,8 @@ namespace Tests
 
             answer = DialogResult.Yes;
             dialog.BeginUpgradeCommand.Execute(null);
-            WaitFor(() => Instrument.CortexNode.Version == "1.1");
+            WaitFor(() => !Instrument.IsUpgrading);
+            Assert.Equal("1.1", Instrument.CortexNode.Version);
         }
 
         private IFirmwareUpgradeViewModel Open(string cortexVersion = "1.0")

@@ -86,6 +86,9 @@ namespace Tests
             panel.GasBSelection = BlendingChannelSelectionEnum.GasA;
             Assert.False(panel.GasBisValid);
             Assert.Equal(BlendingChannelSelectionEnum.GasD, Blending.SecondaryGas);
+            panel.GasASelection = BlendingChannelSelectionEnum.GasA;
+            Assert.False(panel.GasAisValid);
+            Assert.Equal(BlendingChannelSelectionEnum.GasB, Blending.PrimaryGas);
         }
 
         [Fact]

@@ -67,6 +67,7 @@ namespace Tests
             try
             {
                 var grid = LoadGrid(1, 2);
+                Application.UserLevel = UserLevel.Supervisor;
                 Instrument.CortexNode.RealTimeSignalsStatus = new MercuryRealTimeSignalsStatus(new[] { 100f });
                 WaitFor(() => grid.Signals[0].Value == "212.00" && grid.Signals[0].Units == "°F" && grid.Signals[1].Value == "?");
 
