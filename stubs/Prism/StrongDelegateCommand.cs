@@ -1,7 +1,6 @@
 // Stand-in for the maker's MVVM utility library (outside code, not available): the command type
 // and its re-evaluation helper, written from their callers in src/ (called members only).
 using System;
-using System.Collections.Generic;
 using System.Windows.Input;
 using System.Windows.Threading;
 
@@ -21,7 +20,6 @@ namespace CalroVex.PrismUtility
     {
         private readonly Action<T> _execute;
         private readonly Func<T, bool> _canExecute;
-        private readonly List<EventHandler> _handlers = new List<EventHandler>();
 
         public StrongDelegateCommand(Action<T> execute)
             : this(execute, null)
@@ -34,11 +32,7 @@ namespace CalroVex.PrismUtility
             _canExecute = canExecute;
         }
 
-        public event EventHandler CanExecuteChanged
-        {
-            add { lock (_handlers) { _handlers.Add(value); } }
-            remove { lock (_handlers) { _handlers.Remove(value); } }
-        }
+        public event EventHandler CanExecuteChanged;
 
         public bool CanExecute(object parameter)
         {
@@ -53,15 +47,7 @@ namespace CalroVex.PrismUtility
         /// <summary>Tells every subscriber to query CanExecute again.</summary>
         public void RaiseCanExecuteChanged(EventArgs args)
         {
-            EventHandler[] handlers;
-            lock (_handlers)
-            {
-                handlers = _handlers.ToArray();
-            }
-            foreach (var handler in handlers)
-            {
-                handler(this, args ?? EventArgs.Empty);
-            }
+            CanExecuteChanged?.Invoke(this, args ?? EventArgs.Empty);
         }
 
         void ICanExecuteRaiser.RaiseCanExecuteChanged()
