@@ -1,7 +1,8 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using CalroVex.InstrumentSupport;
+using CalroVex.MercuryCommonApplicationService;
+using CalroVex.SystemWindowsForms;
 using CalroVex.MercuryCommonViewModels.ViewModel;
 using Xunit;
 
@@ -41,10 +42,15 @@ namespace Tests
             page.Reset.Execute(null);
             Assert.Equal(sent, page.SampleHelium.ToDictionary(r => r.Flow, r => r.Value));
 
-            // The instrument keys its table by flow, so a doubled flow must not reach it.
+            // The instrument keys its table by flow, so a doubled flow is told to the user and not sent.
+            string told = null;
+            ((ApplicationService)Resolve<IApplicationService>()).MessageBoxAnswer = (caption, text, buttons, icon) => { told = text; return DialogResult.OK; };
             page.SampleHelium.Add(new GdmCalTableRepresentation(10f, 999));
-            Assert.Throws<ArgumentException>(() => page.Apply.Execute(null));
+            page.Apply.Execute(null);
+            Assert.Contains("10", told);
             Assert.Equal(sent, Gdm.SampleHeliumFlowCalTable);
+            Assert.Equal(sent, page.InstrumentSampleHelium);
+            Assert.Equal(4, page.SampleHelium.Count);
         }
     }
 }

@@ -11,6 +11,7 @@ using CalroVex.MercuryCommonCalibrationService;
 using CalroVex.MercuryCommonSignalsService;
 using CalroVex.MercuryCommonTestService;
 using CalroVex.PrismUtility;
+using CalroVex.ThermalResources.Properties;
 
 namespace CalroVex.MercuryCommonViewModels.ViewModel
 {
@@ -150,11 +151,18 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
 
         /// <summary>
         /// Builds the table chosen by TypeToSend from its rows, sends it to the instrument and keeps
-        /// it as the instrument's table. Two rows with the same flow throw, as the instrument keys
-        /// its table by flow.
+        /// it as the instrument's table. Two rows with the same flow are reported to the user and
+        /// nothing is sent, as the instrument keys its table by flow.
         /// </summary>
         private void OnApply(object arg)
         {
+            var duplicate = Rows(TypeToSend).GroupBy(row => row.Flow).FirstOrDefault(group => group.Count() > 1);
+            if (duplicate != null)
+            {
+                ApplicationService.PostTAMessageBox(Resources.StringWarning_, string.Format(Resources.DuplicateFlowInTable, duplicate.Key),
+                    SystemWindowsForms.MessageBoxButtons.OK, SystemWindowsForms.MessageBoxIcon.Warning);
+                return;
+            }
             var table = Rows(TypeToSend).ToDictionary(row => row.Flow, row => row.Value);
             SendGdmTable(TypeToSend, table);
             _instrumentTables[TypeToSend] = new Dictionary<float, int>(table);

@@ -86,6 +86,7 @@ namespace CalroVex.ThermalResources.Properties
         public static string FailedToSendCalibrationToInstrument => "Failed to send {0} to the instrument.";
         public static string CalibrationContainsBadData => "The calibration contains bad data.";
         public static string InstrumentNotIdle => "The instrument is not idle.";
+        public static string DuplicateFlowInTable => "The table holds the flow {0} more than once. Change or remove one of its rows.";
 
         // Firmware upgrade.
         public static string FirmwareInstall => "Firmware install";
