@@ -86,7 +86,7 @@ namespace Tests
 
         private CalibrationSummary Known(CalibrationTypes type, bool valid = true)
         {
-            var summary = new CalibrationSummary(new CalibrationResponse(type, Guid.NewGuid(), valid, null), DateTime.Now);
+            var summary = new CalibrationSummary(new CalibrationResponse(type, Guid.NewGuid(), valid), DateTime.Now);
             Calibrations.AllCalibrations.Add(summary);
             return summary;
         }

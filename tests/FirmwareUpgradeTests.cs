@@ -46,7 +46,9 @@ namespace Tests
             WaitFor(() => !Instrument.IsUpgrading);
             Assert.Equal("Close", dialog.CloseButtonText);
             Assert.False(dialog.HasErrors);
-            Assert.Equal("2.1", _furnace.Version);
+            Assert.Equal(MercuryNodeUpgradeStatus.InstallComplete, dialog.UpgradeItems[1].Status);
+            // The instrument reports its versions; an install leaves them as the host set them.
+            Assert.Equal(new[] { "1.0", "2.0" }, Instrument.Nodes.Select(n => n.Version));
             dialog.CloseButtonPress.Execute(null);
             Assert.False(Application.Upgrading);
             Assert.Equal(1, _closed);
@@ -76,13 +78,13 @@ namespace Tests
             Application.MessageBoxAnswer = (caption, text, buttons, icon) => answer;
             var dialog = Open("1.2");
             dialog.BeginUpgradeCommand.Execute(null);
-            Assert.Equal("1.2", Instrument.CortexNode.Version);
+            Assert.Equal(MercuryNodeUpgradeStatus.Indeterminate, dialog.UpgradeItems[0].Status);
             Assert.Equal("Install", dialog.InstallButtonText);
 
             answer = DialogResult.Yes;
             dialog.BeginUpgradeCommand.Execute(null);
             WaitFor(() => !Instrument.IsUpgrading);
-            Assert.Equal("1.1", Instrument.CortexNode.Version);
+            Assert.Equal(MercuryNodeUpgradeStatus.InstallComplete, dialog.UpgradeItems[0].Status);
         }
 
         private IFirmwareUpgradeViewModel Open(string cortexVersion = "1.0")

@@ -18,13 +18,10 @@ namespace CalroVex.InstrumentSupport
     /// <summary>Kind of gas connected to a gas input.</summary>
     public enum GasSourceType
     {
-        None,
         Nitrogen,
         Helium,
         Air,
         Argon,
-        Oxygen,
-        Other,
     }
 
     /// <summary>Gas channel of the blending module (gas 1 to 4).</summary>

@@ -29,7 +29,6 @@ namespace CalroVex.InstrumentSupport
     {
         None = 0,
         RunInProgress = 1,
-        Initializing = 2,
         Calibrating = 4,
     }
 

@@ -145,10 +145,10 @@ namespace CalroVex.InstrumentSupport
     public class MercuryInstrument : DevicePart, IMercuryInstrument
     {
         /// <summary>Name of the signal GetTemperatureEnum looks for.</summary>
-        public const string TemperatureSignalName = "Temperature";
+        private const string TemperatureSignalName = "Temperature";
 
         /// <summary>Name of the signal GetWeightEnum looks for.</summary>
-        public const string WeightSignalName = "Weight";
+        private const string WeightSignalName = "Weight";
 
         private readonly MercuryCortexNode _cortex = new MercuryCortexNode();
         private IGdm _gdm = new MercuryGdm();

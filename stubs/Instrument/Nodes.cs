@@ -1,6 +1,6 @@
 // Stand-in for the instrument's node library (outside code, not available): a plain stand-in for
 // the instrument's modules (nodes). Versions are state the host sets; an upgrade sends nothing
-// anywhere, it answers from its input and records the new version.
+// anywhere and changes no version, it answers from its input and the state the host set.
 using System;
 using System.Threading.Tasks;
 using CalroVex.InstrumentSupport;
@@ -12,10 +12,6 @@ namespace CalroVex.InstrumentMercury
     {
         Cortex,
         Furnace,
-        Balance,
-        AutoSampler,
-        Gdm,
-        BlendingGdm,
     }
 
     /// <summary>Result of a node upgrade, passed to the upgrade callback.</summary>
@@ -48,7 +44,7 @@ namespace CalroVex.InstrumentMercury
         bool IsOnline { get; }
 
         /// <summary>
-        /// Installs <paramref name="file"/> as <paramref name="version"/> and answers
+        /// Installs <paramref name="file"/> of <paramref name="version"/> and answers
         /// <paramref name="callback"/> with this node and the resulting status.
         /// </summary>
         void Upgrade(byte[] file, string version, Action<IMercuryNode, MercuryNodeUpgradeStatus> callback);
@@ -101,8 +97,8 @@ namespace CalroVex.InstrumentMercury.Nodes
 
         /// <summary>
         /// No file (null or empty) gives MissingFile, no version gives VersionNotFound, an offline
-        /// node gives Offline; otherwise the version is recorded and InstallComplete is answered.
-        /// As from a device, the answer comes later, on another thread.
+        /// node gives Offline; otherwise InstallComplete is answered. No version changes: the host
+        /// sets versions. As from a device, the answer comes later, on another thread.
         /// </summary>
         public void Upgrade(byte[] file, string version, Action<IMercuryNode, MercuryNodeUpgradeStatus> callback)
         {
@@ -121,7 +117,6 @@ namespace CalroVex.InstrumentMercury.Nodes
             }
             else
             {
-                Version = version;
                 status = MercuryNodeUpgradeStatus.InstallComplete;
             }
 

@@ -9,7 +9,6 @@ namespace CalroVex.MercuryCommonTestService
         Queued,
         Running,
         Incomplete,
-        Complete,
     }
 
     /// <summary>Kind of procedure a test runs.</summary>
@@ -56,7 +55,6 @@ namespace CalroVex.MercuryCommonTestService.Model.Enums
     /// <summary>A view over the test list (see TestService.GetListFilteredTests).</summary>
     public enum FilterType
     {
-        All,
         Design,
         Running,
         Incomplete,

@@ -20,19 +20,16 @@ namespace CalroVex.MercuryCommonTestService
         /// <summary>Tray position.</summary>
         int Number { get; }
         MercurySensorLocation SensorPosition { get; set; }
-        string PanType { get; set; }
     }
 
     public class ThermalPan : ModelBase, IThermalPan, ICloneable
     {
         private MercurySensorLocation _sensorPosition;
-        private string _panType;
 
-        public ThermalPan(int number, MercurySensorLocation sensorPosition, string panType = "")
+        public ThermalPan(int number, MercurySensorLocation sensorPosition)
         {
             Number = number;
             _sensorPosition = sensorPosition;
-            _panType = panType;
         }
 
         public int Number { get; }
@@ -43,13 +40,7 @@ namespace CalroVex.MercuryCommonTestService
             set => Set(ref _sensorPosition, value);
         }
 
-        public string PanType
-        {
-            get => _panType;
-            set => Set(ref _panType, value);
-        }
-
-        public object Clone() => new ThermalPan(Number, SensorPosition, PanType);
+        public object Clone() => new ThermalPan(Number, SensorPosition);
     }
 
     /// <summary>What the host program's plugin adds to the test service.</summary>
@@ -64,7 +55,7 @@ namespace CalroVex.MercuryCommonTestService
         /// <summary>The test modes the user level may choose, with their display text.</summary>
         List<KeyValuePair<MercuryTestMode, string>> GetModeList(UserLevel userLevel);
 
-        /// <summary>Signals offered beyond a procedure's own: the instrument's real-time signals for the user's level, and ScriptSignals when a script segment is present.</summary>
+        /// <summary>Signals offered beyond a procedure's own: the instrument's real-time signals for the user's level.</summary>
         IDictionary<int, string> ExtraSignalList(bool hasScriptSegment);
     }
 
@@ -85,13 +76,10 @@ namespace CalroVex.MercuryCommonTestService
             _service = service;
         }
 
-        /// <summary>Signals that script segments make (id to name); the host fills it.</summary>
-        public Dictionary<int, string> ScriptSignals { get; } = new Dictionary<int, string>();
-
         public void SaveTray(IEnumerable<IThermalPan> tray, string path)
         {
             var lines = new List<string> { "[Tray]" };
-            lines.AddRange(tray.Select(p => $"Pan={p.Number};{p.SensorPosition};{TextFormat.Escape(p.PanType ?? "")}"));
+            lines.AddRange(tray.Select(p => $"Pan={p.Number};{p.SensorPosition}"));
             File.WriteAllLines(path, lines);
         }
 
@@ -109,10 +97,9 @@ namespace CalroVex.MercuryCommonTestService
                 var pans = new List<IThermalPan>();
                 foreach (var line in lines.Skip(1).Where(l => l.StartsWith("Pan=")))
                 {
-                    var parts = line.Substring(4).Split(new[] { ';' }, 3);
+                    var parts = line.Substring(4).Split(';');
                     pans.Add(new ThermalPan(int.Parse(parts[0], CultureInfo.InvariantCulture),
-                        (MercurySensorLocation)Enum.Parse(typeof(MercurySensorLocation), parts[1]),
-                        parts.Length > 2 ? TextFormat.Unescape(parts[2]) : ""));
+                        (MercurySensorLocation)Enum.Parse(typeof(MercurySensorLocation), parts[1])));
                 }
 
                 tray = pans;
@@ -139,14 +126,6 @@ namespace CalroVex.MercuryCommonTestService
                 foreach (int id in instrument.GetRealTimeSignalList(level) ?? new List<int>())
                 {
                     signals[id] = instrument.SignalIdToName(id);
-                }
-            }
-
-            if (hasScriptSegment)
-            {
-                foreach (var signal in ScriptSignals)
-                {
-                    signals[signal.Key] = signal.Value;
                 }
             }
 
@@ -287,9 +266,9 @@ namespace CalroVex.MercuryCommonTestService
         private static string ToText(object value) =>
             value is double d ? d.ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(value, CultureInfo.InvariantCulture);
 
-        public static string Escape(string text) => text.Replace("\\", "\\\\").Replace("\r", "\\r").Replace("\n", "\\n");
+        private static string Escape(string text) => text.Replace("\\", "\\\\").Replace("\r", "\\r").Replace("\n", "\\n");
 
-        public static string Unescape(string text)
+        private static string Unescape(string text)
         {
             var sb = new StringBuilder();
             for (int i = 0; i < text.Length; i++)
@@ -308,7 +287,10 @@ namespace CalroVex.MercuryCommonTestService
             return sb.ToString();
         }
 
-        /// <summary>"HighResolution" gives "High Resolution".</summary>
+        /// <summary>
+        /// A name as words for the user: a space and the small letter before each capital that
+        /// follows a small letter ("HeatFlow" gives "Heat flow"; "TGA" stays as it is).
+        /// </summary>
         public static string Words(string name)
         {
             var sb = new StringBuilder();
@@ -316,10 +298,12 @@ namespace CalroVex.MercuryCommonTestService
             {
                 if (i > 0 && char.IsUpper(name[i]) && !char.IsUpper(name[i - 1]))
                 {
-                    sb.Append(' ');
+                    sb.Append(' ').Append(char.ToLowerInvariant(name[i]));
                 }
-
-                sb.Append(name[i]);
+                else
+                {
+                    sb.Append(name[i]);
+                }
             }
 
             return sb.ToString();

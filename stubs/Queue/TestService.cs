@@ -222,7 +222,7 @@ namespace CalroVex.MercuryCommonTestService
         #region Queues
 
         /// <summary>True when test belongs to the queue filter names.</summary>
-        public static bool IsInQueue(ITest test, FilterType filter)
+        private static bool IsInQueue(ITest test, FilterType filter)
         {
             switch (filter)
             {

@@ -289,7 +289,7 @@ namespace CalroVex.MercuryCommonApplicationService
             OnPropertyChanged(nameof(UpgradeIsAvailable));
         }
 
-        protected void OnPropertyChanged([CallerMemberName] string name = null)
+        private void OnPropertyChanged([CallerMemberName] string name = null)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
         }

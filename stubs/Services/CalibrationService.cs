@@ -10,7 +10,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using System.Text;
 using CalroVex.InstrumentMercury.Nodes;
 using CalroVex.InstrumentSupport;
 using CalroVex.MercuryCommonApplicationService;
@@ -24,44 +23,27 @@ namespace CalroVex.MercuryCommonCalibrationService
         Component,
         Instrument,
         Temperature,
-        HeatFlow,
-        Baseline,
         Weight,
     }
 
     /// <summary>Names of calibration types for display.</summary>
     public static class CalibrationTypesClass
     {
-        /// <summary>The type's name as words, e.g. "Heat flow" for HeatFlow.</summary>
+        /// <summary>The type's name as words.</summary>
         public static string GetCalibrationTypeLocalizedString(CalibrationTypes type)
         {
-            var name = type.ToString();
-            var text = new StringBuilder();
-            for (var i = 0; i < name.Length; i++)
-            {
-                if (i > 0 && char.IsUpper(name[i]))
-                {
-                    text.Append(' ').Append(char.ToLowerInvariant(name[i]));
-                }
-                else
-                {
-                    text.Append(name[i]);
-                }
-            }
-
-            return text.ToString();
+            return MercuryCommonTestService.TextFormat.Words(type.ToString());
         }
     }
 
-    /// <summary>A calibration as the instrument sends and takes it, with its coefficients.</summary>
+    /// <summary>A calibration as the instrument sends and takes it.</summary>
     public class CalibrationResponse : ICalibrationResponse
     {
-        public CalibrationResponse(CalibrationTypes calibrationType, Guid guid, bool isValid, IEnumerable<double> values)
+        public CalibrationResponse(CalibrationTypes calibrationType, Guid guid, bool isValid)
         {
             CalibrationType = calibrationType;
             GUID = guid;
             IsValid = isValid;
-            Values = (values ?? Enumerable.Empty<double>()).ToList();
         }
 
         public CalibrationTypes CalibrationType { get; }
@@ -69,8 +51,6 @@ namespace CalroVex.MercuryCommonCalibrationService
         public Guid GUID { get; }
 
         public bool IsValid { get; }
-
-        public IReadOnlyList<double> Values { get; }
     }
 
     /// <summary>A calibration known to the application.</summary>
@@ -159,8 +139,7 @@ namespace CalroVex.MercuryCommonCalibrationService
     /// <summary>Reads and writes calibration set files (.tcalset).</summary>
     /// <remarks>
     /// Plain text: the first line is "tcalset 1", then one calibration a line, tab separated:
-    /// type, GUID, valid (True/False), date (round-trip format), coefficients (space separated,
-    /// invariant culture).
+    /// type, GUID, valid (True/False), date (round-trip format).
     /// </remarks>
     public static class CalibrationSetFile
     {
@@ -176,8 +155,7 @@ namespace CalroVex.MercuryCommonCalibrationService
                     response.CalibrationType.ToString(),
                     response.GUID.ToString("D"),
                     response.IsValid.ToString(CultureInfo.InvariantCulture),
-                    summary.Date.ToString("o", CultureInfo.InvariantCulture),
-                    string.Join(" ", ((response as CalibrationResponse)?.Values ?? new double[0]).Select(v => v.ToString("R", CultureInfo.InvariantCulture)))));
+                    summary.Date.ToString("o", CultureInfo.InvariantCulture)));
             }
 
             var folder = Path.GetDirectoryName(Path.GetFullPath(path));
@@ -197,18 +175,15 @@ namespace CalroVex.MercuryCommonCalibrationService
             foreach (var line in lines.Skip(1).Where(l => l.Length > 0))
             {
                 var parts = line.Split('\t');
-                if (parts.Length != 5)
+                if (parts.Length != 4)
                 {
                     throw new FormatException($"Bad calibration line in {path}: {line}");
                 }
 
-                var values = parts[4].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)
-                    .Select(v => double.Parse(v, NumberStyles.Float, CultureInfo.InvariantCulture));
                 var response = new CalibrationResponse(
                     (CalibrationTypes)Enum.Parse(typeof(CalibrationTypes), parts[0]),
                     Guid.Parse(parts[1]),
-                    bool.Parse(parts[2]),
-                    values);
+                    bool.Parse(parts[2]));
                 summaries.Add(new CalibrationSummary(response, DateTime.Parse(parts[3], CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind)));
             }
 
@@ -245,7 +220,7 @@ namespace CalroVex.MercuryCommonCalibrationService
     /// </summary>
     public class CalibrationService : ICalibrationService
     {
-        public const string UserSetsFileName = "CalibrationSets.txt";
+        private const string UserSetsFileName = "CalibrationSets.txt";
 
         private readonly IApplicationService _applicationService;
         private readonly IMercuryInstrument _instrument;

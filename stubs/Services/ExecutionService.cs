@@ -1,6 +1,6 @@
 // Stand-in for the maker's execution service (outside code, not available): a small working
 // replacement, called members only. It walks the segments of the running test: the host starts a
-// test and ends segments as the instrument finishes them; Skip ends the current one.
+// test; Skip ends the current segment.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -37,8 +37,8 @@ namespace CalroVex.MercuryCommonExecutionService
 
     /// <summary>
     /// The execution service. <see cref="Start"/> makes a test's first segment current and the run
-    /// status Running; <see cref="EndCurrentSegment"/> (and Skip) moves to the next segment, and
-    /// after the last one the status becomes Complete.
+    /// status Running; Skip moves to the next segment, and after the last one the status becomes
+    /// Complete.
     /// </summary>
     public class ExecutionService : IExecutionService
     {
@@ -100,7 +100,7 @@ namespace CalroVex.MercuryCommonExecutionService
         }
 
         /// <summary>Ends the current segment and makes the next one current.</summary>
-        public void EndCurrentSegment()
+        private void EndCurrentSegment()
         {
             var ended = CurrentSegment;
             if (ended == null)

@@ -19,10 +19,6 @@ namespace CalroVex.MercuryCommonApplicationService
 
         string LocalizedStatus { get; set; }
 
-        string CurrentVersion { get; }
-
-        string NewVersion { get; }
-
         /// <summary>Item name as in ItemsToUpgrade (node role, "Role.bootloader", "driver", "touchscreen").</summary>
         string InstrumentItemName { get; }
 
@@ -32,6 +28,7 @@ namespace CalroVex.MercuryCommonApplicationService
         MercuryNodeUpgradeStatus Status { get; set; }
     }
 
+    /// <summary>A row; the current and new versions it is made with are for the host's view and are not kept here.</summary>
     public class UpgradeItem : IUpgradeItem
     {
         private string _localizedStatus;
@@ -41,8 +38,6 @@ namespace CalroVex.MercuryCommonApplicationService
         {
             LocalizedName = localizedName;
             _localizedStatus = localizedStatus;
-            CurrentVersion = currentVersion;
-            NewVersion = newVersion;
             InstrumentItemName = instrumentItemName;
             Node = node;
         }
@@ -60,10 +55,6 @@ namespace CalroVex.MercuryCommonApplicationService
                 OnPropertyChanged();
             }
         }
-
-        public string CurrentVersion { get; }
-
-        public string NewVersion { get; }
 
         public string InstrumentItemName { get; }
 
@@ -106,7 +97,7 @@ namespace CalroVex.MercuryCommonApplicationService
             Folder = folder;
         }
 
-        public string Folder { get; }
+        private string Folder { get; }
 
         /// <summary>Node role to the firmware version in the manifest.</summary>
         public Dictionary<MercuryNodeRole, string> Versions { get; } = new Dictionary<MercuryNodeRole, string>();

@@ -30,8 +30,6 @@ namespace CalroVex.PublicInterfaces.Guardian
     /// <summary>Arguments of <see cref="IGuardianUser.SettingChanged"/>.</summary>
     public interface ISettingChangedArgs
     {
-        ISetting OldSetting { get; }
-
         ISetting NewSetting { get; }
     }
 
@@ -64,20 +62,17 @@ namespace CalroVex.PublicInterfaces.Guardian
 
     public class SettingChangedArgs : EventArgs, ISettingChangedArgs
     {
-        public SettingChangedArgs(ISetting oldSetting, ISetting newSetting)
+        public SettingChangedArgs(ISetting newSetting)
         {
-            OldSetting = oldSetting;
             NewSetting = newSetting;
         }
-
-        public ISetting OldSetting { get; }
 
         public ISetting NewSetting { get; }
     }
 
     /// <summary>
     /// Rights of a user: settings switched with <see cref="SetEnabled"/>; a setting never switched
-    /// has the value of <see cref="EnabledByDefault"/>.
+    /// is enabled.
     /// </summary>
     public class GuardianUser : IGuardianUser
     {
@@ -85,11 +80,9 @@ namespace CalroVex.PublicInterfaces.Guardian
 
         public event EventHandler<ISettingChangedArgs> SettingChanged;
 
-        public bool EnabledByDefault { get; set; } = true;
-
         public bool IsEnabled(Guid settingId)
         {
-            return _settings.TryGetValue(settingId, out var enabled) ? enabled : EnabledByDefault;
+            return !_settings.TryGetValue(settingId, out var enabled) || enabled;
         }
 
         /// <summary>Switches a right; raises SettingChanged when its value changes.</summary>
@@ -99,7 +92,7 @@ namespace CalroVex.PublicInterfaces.Guardian
             _settings[settingId] = enabled;
             if (old != enabled)
             {
-                SettingChanged?.Invoke(this, new SettingChangedArgs(new Setting(settingId, old), new Setting(settingId, enabled)));
+                SettingChanged?.Invoke(this, new SettingChangedArgs(new Setting(settingId, enabled)));
             }
         }
     }

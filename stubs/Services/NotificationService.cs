@@ -1,8 +1,7 @@
 // Stand-in for the maker's notification service (outside code, not available): a small working
-// replacement, called members only. Every message is kept with its level and code, written to
-// Trace and appended to "Notifications.log" in the user settings folder.
+// replacement, called members only. Every message is written with its level and code to Trace and
+// appended to "Notifications.log" in the user settings folder.
 using System;
-using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Globalization;
@@ -13,7 +12,7 @@ using CalroVex.PublicInterfaces.Utils.Enums;
 namespace CalroVex.MercuryCommonNotificationService
 {
     /// <summary>One logged message.</summary>
-    public class NotificationMessage
+    internal class NotificationMessage
     {
         public NotificationMessage(DateTime time, NotificationLevel level, int code, string text, bool showToUser, bool isButtonPress, Exception exception)
         {
@@ -26,22 +25,22 @@ namespace CalroVex.MercuryCommonNotificationService
             Exception = exception;
         }
 
-        public DateTime Time { get; }
+        private DateTime Time { get; }
 
-        public NotificationLevel Level { get; }
+        private NotificationLevel Level { get; }
 
         /// <summary>Message code; 0 for debug messages.</summary>
-        public int Code { get; }
+        private int Code { get; }
 
-        public string Text { get; }
+        private string Text { get; }
 
         /// <summary>True when the message is meant to be shown to the user, not only logged.</summary>
-        public bool ShowToUser { get; }
+        private bool ShowToUser { get; }
 
         /// <summary>True for a debug record of a button press.</summary>
-        public bool IsButtonPress { get; }
+        private bool IsButtonPress { get; }
 
-        public Exception Exception { get; }
+        private Exception Exception { get; }
 
         public override string ToString()
         {
@@ -70,13 +69,12 @@ namespace CalroVex.MercuryCommonNotificationService
         void LogErrorMessage(int code, string message, bool showToUser = false, Exception exception = null);
     }
 
-    /// <summary>The notification service; <see cref="Messages"/> holds every message logged.</summary>
+    /// <summary>The notification service; it logs every message.</summary>
     public class NotificationService : INotificationService
     {
-        public const string LogFileName = "Notifications.log";
+        private const string LogFileName = "Notifications.log";
 
         private readonly object _lock = new object();
-        private readonly List<NotificationMessage> _messages = new List<NotificationMessage>();
         private readonly IApplicationService _applicationService;
 
         public NotificationService(IApplicationService applicationService)
@@ -84,22 +82,15 @@ namespace CalroVex.MercuryCommonNotificationService
             _applicationService = applicationService ?? throw new ArgumentNullException(nameof(applicationService));
         }
 
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        /// <summary>A copy of the messages logged so far, oldest first.</summary>
-        public IReadOnlyList<NotificationMessage> Messages
+        /// <summary>No property of the service changes.</summary>
+        public event PropertyChangedEventHandler PropertyChanged
         {
-            get
-            {
-                lock (_lock)
-                {
-                    return _messages.ToArray();
-                }
-            }
+            add { }
+            remove { }
         }
 
         /// <summary>Full path of the log file.</summary>
-        public string LogFilePath => Path.Combine(_applicationService.UserSettingsPath, LogFileName);
+        private string LogFilePath => Path.Combine(_applicationService.UserSettingsPath, LogFileName);
 
         public void LogMessage(NotificationLevel level, int code, string message, bool showToUser, Exception exception)
         {
@@ -131,13 +122,11 @@ namespace CalroVex.MercuryCommonNotificationService
             var line = message.ToString();
             lock (_lock)
             {
-                _messages.Add(message);
                 Directory.CreateDirectory(Path.GetDirectoryName(LogFilePath));
                 File.AppendAllText(LogFilePath, line + Environment.NewLine);
             }
 
             Trace.WriteLine(line, "Notification");
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Messages)));
         }
     }
 }

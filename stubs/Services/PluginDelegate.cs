@@ -39,7 +39,7 @@ namespace CalroVex.MercuryCommonApplicationService
     /// </summary>
     public class PluginDelegate : IPluginDelegate
     {
-        public const string StoreFileName = "Calibrations.tcalset";
+        private const string StoreFileName = "Calibrations.tcalset";
 
         private readonly IMercuryInstrument _instrument;
         private readonly IApplicationService _applicationService;
@@ -55,7 +55,7 @@ namespace CalroVex.MercuryCommonApplicationService
         public InstrumentModels Model { get; set; }
 
         /// <summary>Full path of the store of known calibrations.</summary>
-        public string StorePath => Path.Combine(_applicationService.AllUsersInstrumentPath, StoreFileName);
+        private string StorePath => Path.Combine(_applicationService.AllUsersInstrumentPath, StoreFileName);
 
         public bool ApplyCalibration(IEnumerable<ICalibrationSummaryBase> summaries, bool rejectInvalid)
         {

@@ -1,17 +1,15 @@
 // Stand-in for the maker's request center (outside code, not available): a small working
-// replacement, called members only. Parts of the program register handlers; a request sent to the
-// manager goes to them in the order they registered.
+// replacement, called members only. Parts of the program register handlers for the requests that
+// other parts of the host program send; the sending side is the host's and not part of this module.
 using System;
 using System.Collections.Generic;
 
 namespace RequestCenter
 {
-    /// <summary>A request: a command name and an optional argument.</summary>
+    /// <summary>A request: a command name.</summary>
     public interface IRequest
     {
         string Command { get; }
-
-        object Argument { get; }
     }
 
     /// <summary>Takes requests; returns true when it handled one and no later handler should see it.</summary>
@@ -20,20 +18,7 @@ namespace RequestCenter
         bool HandleRequest(IRequest request);
     }
 
-    public class Request : IRequest
-    {
-        public Request(string command, object argument = null)
-        {
-            Command = command ?? throw new ArgumentNullException(nameof(command));
-            Argument = argument;
-        }
-
-        public string Command { get; }
-
-        public object Argument { get; }
-    }
-
-    /// <summary>The process-wide request manager, <see cref="Manager"/>.</summary>
+    /// <summary>The process-wide request manager, <see cref="Manager"/>; it keeps the handlers in registration order.</summary>
     public class RequestCenter
     {
         private readonly object _lock = new object();
@@ -55,29 +40,6 @@ namespace RequestCenter
                     _handlers.Add(handler);
                 }
             }
-        }
-
-        /// <summary>
-        /// Gives the request to the handlers in registration order until one returns true; returns
-        /// whether one did.
-        /// </summary>
-        public bool SendRequest(IRequest request)
-        {
-            IRequestHandler[] handlers;
-            lock (_lock)
-            {
-                handlers = _handlers.ToArray();
-            }
-
-            foreach (var handler in handlers)
-            {
-                if (handler.HandleRequest(request))
-                {
-                    return true;
-                }
-            }
-
-            return false;
         }
     }
 }

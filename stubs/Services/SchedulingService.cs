@@ -95,10 +95,7 @@ namespace CalroVex.MercuryCommonSchedulingService
         /// <summary>Property name raised to ask the host to show the add-schedule dialog.</summary>
         public const string PopUpAddScheduleNotification = "PopUpAddSchedule";
 
-        /// <summary>Property name raised when an item's name, time, enabled state or file changes.</summary>
-        public const string ScheduledItemChangedNotification = "ScheduledItemChanged";
-
-        public const string ScheduleFileName = "ScheduleList.txt";
+        private const string ScheduleFileName = "ScheduleList.txt";
 
         private readonly IApplicationService _applicationService;
         private bool _loading;
@@ -114,7 +111,7 @@ namespace CalroVex.MercuryCommonSchedulingService
         public ObservableCollection<ScheduleItem> ScheduledItems { get; } = new ObservableCollection<ScheduleItem>();
 
         /// <summary>Full path of the schedule list file.</summary>
-        public string ScheduleFilePath => Path.Combine(_applicationService.UserSettingsPath, ScheduleFileName);
+        private string ScheduleFilePath => Path.Combine(_applicationService.UserSettingsPath, ScheduleFileName);
 
         public void LoadInScheduleListToService()
         {
@@ -161,7 +158,7 @@ namespace CalroVex.MercuryCommonSchedulingService
         }
 
         /// <summary>Writes <see cref="ScheduledItems"/> to the schedule list file.</summary>
-        public void SaveScheduleList()
+        private void SaveScheduleList()
         {
             Directory.CreateDirectory(Path.GetDirectoryName(ScheduleFilePath));
             File.WriteAllLines(ScheduleFilePath, ScheduledItems.Select(item => string.Join("\t",
@@ -195,7 +192,7 @@ namespace CalroVex.MercuryCommonSchedulingService
         private void OnItemChanged(object sender, PropertyChangedEventArgs e)
         {
             SaveScheduleList();
-            OnPropertyChanged(ScheduledItemChangedNotification);
+            OnPropertyChanged("ScheduledItemChanged");
         }
 
         private void OnPropertyChanged(string name)

@@ -29,17 +29,15 @@ namespace Infragistics.Win.UltraWinGauge
 
 namespace Infragistics.UltraGauge.Resources
 {
-    /// <summary>Whether bounds are in percent of the control or in pixels.</summary>
+    /// <summary>How bounds are measured: in percent of the control.</summary>
     public enum Measure
     {
-        Pixels,
         Percent
     }
 
-    /// <summary>Whether scale labels are drawn below or above the markers.</summary>
+    /// <summary>Where scale labels are drawn: above the markers.</summary>
     public enum LinearTickmarkZPosition
     {
-        BelowMarkers,
         AboveMarkers
     }
 

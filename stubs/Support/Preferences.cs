@@ -21,13 +21,11 @@ namespace CalroVex.CommonComponents.General
     {
         private readonly Dictionary<UnitQuantity, string> _units = new Dictionary<UnitQuantity, string>
         {
-            { UnitQuantity.None, "" },
             { UnitQuantity.Time, "min" },
             { UnitQuantity.Temperature, "°C" },
             { UnitQuantity.Flow, "mL/min" },
             { UnitQuantity.Mass, "mg" },
             { UnitQuantity.Power, "mW" },
-            { UnitQuantity.Percent, "%" },
         };
 
         public string GetDisplayUnits(UnitQuantity quantity)

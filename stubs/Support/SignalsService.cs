@@ -75,8 +75,8 @@ namespace CalroVex.MercuryCommonSignalsService
     }
 
     /// <summary>
-    /// Converts values of a variable between its base units (as the instrument reports them) and
-    /// its display units, in place.
+    /// Converts values of a variable from its base units (as the instrument reports them) to its
+    /// display units, in place.
     /// </summary>
     public class VariableConverter
     {
@@ -88,16 +88,6 @@ namespace CalroVex.MercuryCommonSignalsService
         public void ToDisplay(IMercuryVariable variable, ref float value)
         {
             value = (float)variable.Handler.ToDisplay(variable.VariableDisplay, value, variable.Preferences);
-        }
-
-        public void FromDisplay(IMercuryVariable variable, ref double value)
-        {
-            value = variable.Handler.FromDisplay(variable.VariableDisplay, value, variable.Preferences);
-        }
-
-        public void FromDisplay(IMercuryVariable variable, ref float value)
-        {
-            value = (float)variable.Handler.FromDisplay(variable.VariableDisplay, value, variable.Preferences);
         }
     }
 
@@ -127,9 +117,6 @@ namespace CalroVex.MercuryCommonSignalsService
 
         /// <summary>Every signal of the instrument type, by id in ascending order.</summary>
         IEnumerable<KeyValuePair<int, IMercuryVariable>> GetEnumerator(MercuryInstrumentTypes instrumentType);
-
-        /// <summary>Adds or replaces a signal of an instrument type.</summary>
-        void Register(MercuryInstrumentTypes instrumentType, int signalId, Guid variableId, string description);
     }
 
     public class SignalsService : ISignalsService
@@ -184,13 +171,6 @@ namespace CalroVex.MercuryCommonSignalsService
         {
             lock (_signals)
                 return new List<KeyValuePair<int, IMercuryVariable>>(SignalsOf(instrumentType));
-        }
-
-        public void Register(MercuryInstrumentTypes instrumentType, int signalId, Guid variableId, string description)
-        {
-            var variable = Factory.Create(_handler(), variableId, "", description);
-            lock (_signals)
-                SignalsOf(instrumentType)[signalId] = variable;
         }
 
         private SortedDictionary<int, IMercuryVariable> SignalsOf(MercuryInstrumentTypes instrumentType)

@@ -1,7 +1,6 @@
 // Stand-in for the maker's thermal common library (outside code, not available): a small working
 // replacement, called members only: the thermal variable ids and the gas type display names.
 using System;
-using System.Text;
 using CalroVex.InstrumentSupport;
 
 namespace CalroVex.ThermalCommon
@@ -32,28 +31,10 @@ namespace CalroVex.ThermalCommon
     /// </summary>
     public static class LocalizedEnums
     {
-        /// <summary>
-        /// The gas type as words for the user: the value's name split before each capital,
-        /// e.g. "Nitrogen", or "Synthetic air" for SyntheticAir.
-        /// </summary>
+        /// <summary>The gas type as words for the user, e.g. "Nitrogen".</summary>
         public static string GasSourceTypeToUserString(this GasSourceType gasSourceType)
         {
-            string name = gasSourceType.ToString();
-            var text = new StringBuilder(name.Length + 4);
-            for (int i = 0; i < name.Length; i++)
-            {
-                char c = name[i];
-                if (i > 0 && char.IsUpper(c) && !char.IsUpper(name[i - 1]))
-                {
-                    text.Append(' ');
-                    text.Append(char.ToLowerInvariant(c));
-                }
-                else
-                {
-                    text.Append(c);
-                }
-            }
-            return text.ToString();
+            return MercuryCommonTestService.TextFormat.Words(gasSourceType.ToString());
         }
     }
 }

@@ -21,10 +21,6 @@ namespace CalroVex.TAResourcesXAML.SupportClasses.Validators
         double DoubleValue { get; }
 
         bool IsValid { get; }
-
-        /// <summary>Lower and upper limits, in base units.</summary>
-        double Minimum { get; }
-        double Maximum { get; }
     }
 
     public class ValidatableVariableProperty : IValidatableProperty
@@ -53,8 +49,9 @@ namespace CalroVex.TAResourcesXAML.SupportClasses.Validators
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        public double Minimum { get; }
-        public double Maximum { get; }
+        /// <summary>Lower and upper limits, in base units.</summary>
+        private double Minimum { get; }
+        private double Maximum { get; }
 
         public string Value
         {

@@ -14,13 +14,11 @@ namespace CalroVex.CommonComponents.Variables
     /// </summary>
     public enum UnitQuantity
     {
-        None,
         Time,
         Temperature,
         Flow,
         Mass,
-        Power,
-        Percent
+        Power
     }
 
     /// <summary>
@@ -94,13 +92,11 @@ namespace CalroVex.CommonComponents.Variables
         // The first unit of each quantity is its base unit.
         private static readonly Dictionary<UnitQuantity, Unit[]> Units = new Dictionary<UnitQuantity, Unit[]>
         {
-            { UnitQuantity.None, new[] { new Unit("", 1) } },
             { UnitQuantity.Time, new[] { new Unit("s", 1), new Unit("min", 1.0 / 60), new Unit("h", 1.0 / 3600) } },
             { UnitQuantity.Temperature, new[] { new Unit("°C", 1), new Unit("K", 1, 273.15), new Unit("°F", 1.8, 32) } },
             { UnitQuantity.Flow, new[] { new Unit("mL/min", 1), new Unit("L/min", 0.001), new Unit("mL/s", 1.0 / 60) } },
             { UnitQuantity.Mass, new[] { new Unit("mg", 1), new Unit("g", 0.001), new Unit("µg", 1000) } },
             { UnitQuantity.Power, new[] { new Unit("mW", 1), new Unit("W", 0.001), new Unit("µW", 1000) } },
-            { UnitQuantity.Percent, new[] { new Unit("%", 1) } },
         };
 
         public static bool IsUnitOf(UnitQuantity quantity, string units)
@@ -149,11 +145,6 @@ namespace CalroVex.CommonComponents.Variables
 
         /// <summary>Looks a variable up by its id; throws if the table has no such variable.</summary>
         IVariableDisplay GetVariable(Guid id);
-
-        bool Contains(Guid id);
-
-        /// <summary>Adds a variable to the table, or replaces the one with the same id.</summary>
-        void Add(IVariableDisplay variable);
 
         /// <summary>Units the variable is shown in under the given (or the handler's) preferences.</summary>
         string GetDisplayUnits(IVariableDisplay variable, IVariablePreferences preferences = null);
@@ -205,13 +196,8 @@ namespace CalroVex.CommonComponents.Variables
             throw new KeyNotFoundException($"No variable with id {id}.");
         }
 
-        public bool Contains(Guid id)
-        {
-            lock (_lock)
-                return _variables.ContainsKey(id);
-        }
-
-        public void Add(IVariableDisplay variable)
+        /// <summary>Adds a variable to the table, or replaces the one with the same id.</summary>
+        private void Add(IVariableDisplay variable)
         {
             if (variable == null)
                 throw new ArgumentNullException(nameof(variable));
