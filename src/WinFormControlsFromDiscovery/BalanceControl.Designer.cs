@@ -101,7 +101,7 @@ namespace CalroVex.MercuryCommonViewModels.WinFormControlsFromDiscovery
                 else if (st > 5) st = 5;
                 ((GaugeMarker)_linearGauge.Scales[0].Markers[0]).Value = st.ToString("F2");
                 _timerCount++;
-                if (_timerCount > TimerEndCount)
+                if (_timerCount >= TimerEndCount)
                 {
                     _newWeight = false;
                 }

@@ -54,7 +54,7 @@ namespace CalroVex.MercuryCommonViewModels.WinFormControlsFromDiscovery
             if (Value != Maximum)
             {
                 // Figure out the horizontal position of the progress
-                int progressPosition = Value*150/(Maximum - Minimum);
+                int progressPosition = (Value - Minimum)*150/(Maximum - Minimum);
 
                 // Paint the part that is not yet done
                 g.DrawImage(bmpNoProgress, new Rectangle(progressPosition, 0, 150, 50), new Rectangle(progressPosition, 0, 150, 50), GraphicsUnit.Pixel);
