@@ -34,6 +34,16 @@ namespace Tests
             panel.GDMFlowControlInput.Value = "120";
             panel.FlowrateSetCommand.Execute(null);
             Assert.Equal(120f, Gdm.SampleFlowRateSetting);
+
+            // Once disposed, the panel no longer follows the model.
+            var raised = 0;
+            panel.PropertyChanged += (sender, args) => raised++;
+            Gdm.Gas1Type = GasSourceType.Helium;
+            WaitFor(() => raised == 3);
+            panel.Dispose();
+            Gdm.Gas1Type = GasSourceType.Argon;
+            LetEchoesRun();
+            Assert.Equal(3, raised);
         }
 
         [Fact]

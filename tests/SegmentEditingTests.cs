@@ -84,6 +84,14 @@ namespace Tests
             Assert.False(Service.IsEditingRunningSegments);
             Assert.Equal(3, test.Procedure.Segments.Count);
             Assert.NotEqual(id, test.ProcedureId);
+
+            // Apply with a segment that has errors keeps the edit open and applies nothing.
+            vm.EditCommand.Execute(null);
+            id = test.ProcedureId;
+            ((Segment)test.Procedure.Segments[2]).Value = double.NaN;
+            vm.EditCommand.Execute(null);
+            Assert.True(Service.IsEditingRunningSegments);
+            Assert.Equal(id, test.ProcedureId);
         }
 
         [Fact]
@@ -125,6 +133,12 @@ namespace Tests
             vm.AddSegment(new Segment(SegmentType.Equilibrate));
             Assert.Equal(new[] { SegmentType.Ramp, SegmentType.Equilibrate }, Types(running));
             Assert.Equal(3, design.Procedure.Segments.Count);
+
+            // Outside a running edit the segment goes to the collection the caller chose.
+            Service.ApplyEdit(SegmentCollection.Running);
+            vm.DefaultCollection = SegmentCollection.Running;
+            vm.AddSegment(new Segment(SegmentType.Isothermal));
+            Assert.Equal(3, running.Procedure.Segments.Count);
         }
 
         [Fact]
@@ -136,7 +150,7 @@ namespace Tests
             vm.UpdateCollectionToTestService();
             Assert.Contains(vm.Collection, s => s.Type == SegmentType.End);
 
-            var running = AddTest(MercuryTestStatus.Running, SegmentType.Ramp);
+            var running = AddTest(MercuryTestStatus.Running, SegmentType.Ramp, SegmentType.End);
             vm.UpdateCollectionToTestService();
             Assert.DoesNotContain(vm.Collection, s => s.Type == SegmentType.End);
             Assert.Equal(5, vm.Collection.Count);
@@ -144,10 +158,10 @@ namespace Tests
             var cortex = ((MercuryInstrument)Resolve<IMercuryInstrument>()).CortexNode;
             cortex.ProcedureRunStatus = MercuryProcedureRunStatus.Running;
             vm.AddSegment(new Segment(SegmentType.Isothermal));
-            Assert.Single(running.Procedure.Segments);
+            Assert.Equal(2, running.Procedure.Segments.Count);
             cortex.ProcedureRunStatus = MercuryProcedureRunStatus.Editing;
             vm.AddSegment(new Segment(SegmentType.Isothermal));
-            Assert.Equal(new[] { SegmentType.Ramp, SegmentType.Isothermal }, Types(running));
+            Assert.Equal(new[] { SegmentType.Ramp, SegmentType.Isothermal, SegmentType.End }, Types(running));
         }
     }
 }

@@ -173,8 +173,11 @@ namespace Tests
             Assert.False(toolbar.ResetCommand.CanExecute(null));
 
             Assert.True(toolbar.SaveSequenceCommand.CanExecute(null));
+            var saveRequeried = 0;
+            toolbar.SaveSequenceCommand.CanExecuteChanged += (s, e) => saveRequeried++;
             ((ApplicationService)Resolve<IApplicationService>()).Guardian.CurrentUser.SetEnabled(SettingConstants.Modify_SaveProceduresSettingGuid, false);
             Assert.False(toolbar.SaveSequenceCommand.CanExecute(null));
+            Assert.Equal(1, saveRequeried);
         }
     }
 }

@@ -338,7 +338,7 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
                         // The selected row keeps the clamped value; only the rows after it are
                         // renumbered.
                         if (selected == current)
-                            return;
+                            break;
 
                         preTest = (Tests.View as CollectionView).GetItemAt(index - 1) as ITest;
                         // Each row gets the number of the row above it plus one, wrapping to 1

@@ -35,12 +35,18 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
 			DialogService = dialogService ?? throw new ArgumentNullException(nameof(dialogService));
 
 			ResetCommand = new StrongDelegateCommand<object>(OnReset, CanReset);
-			// A plain Prism DelegateCommand is used here, so its CanExecute is not re-queried when
-			// the user's rights change.
+			// A plain Prism DelegateCommand is used here; it is re-queried when the save right changes.
 			SaveSequenceCommand = new DelegateCommand<object>(OnSaveSequenceCommand, CanSaveSequenceCommand);
 
 			// Queue counts, the filter and the test list all change whether Reset is allowed.
 			Model.PropertyChanged += ModelOnPropertyChanged;
+			Model.ApplicationService.Guardian.CurrentUser.SettingChanged += CurrentUser_SettingChanged;
+		}
+
+		private void CurrentUser_SettingChanged(object sender, ISettingChangedArgs args)
+		{
+			if (args.NewSetting.ItemId == SettingConstants.Modify_SaveProceduresSettingGuid)
+				SaveSequenceCommand.ReEvaluateCanExecutCommand(Dispatcher);
 		}
 
 		private void ModelOnPropertyChanged(object sender, PropertyChangedEventArgs propertyChangedEventArgs)

@@ -53,8 +53,7 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
             _notificationService = Resolve<INotificationService>();
             InstrumentService = Resolve<IMercuryInstrument>();
             InstallButtonText = Resources.Install;
-            // The handler subscribed here is empty, and nothing shown removes the subscription, so
-            // the Cortex keeps this view model reachable.
+            // The handler subscribed here is empty; Dispose removes the subscription.
             InstrumentService.Cortex.PropertyChanged += CortexOnPropertyChanged;
         }
 
@@ -396,9 +395,8 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
                 if (((IUpgradeFirmware)ApplicationService).Manifest.OtherFiles == null)
                 {
                     _notificationService.LogDebugMessage("OtherFiles object NULL!", false, null);
-                    // This path does not return, so the name checks below still run after the
-                    // MissingFile completion.
                     OnCompletion(UpgradeItems[_upgradeIndex].Node, MercuryNodeUpgradeStatus.MissingFile);
+                    return;
                 }
                 //Let's check if we're installing a bootloader
                 if (UpgradeItems[_upgradeIndex].InstrumentItemName.Contains("bootloader"))
@@ -569,6 +567,7 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
         public override void Dispose()
         {
             base.Dispose();
+            InstrumentService.Cortex.PropertyChanged -= CortexOnPropertyChanged;
         }
     }
 }

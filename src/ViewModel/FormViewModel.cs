@@ -72,8 +72,7 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
 			LoadProcedureCommand = new StrongDelegateCommand<object>(OnLoadProcedureCommand, CanLoadProcedureCommand);
 			CreateNewCommand = new StrongDelegateCommand<object>(OnCreateNew);
 
-			// These subscriptions live as long as the services do. Dispose removes only the
-			// application and instrument handlers.
+			// Dispose removes these subscriptions.
 			_instrumentService.PropertyChanged += InstrumentService_PropertyChanged;
 			_instrumentService.Cortex.PropertyChanged += CortexOnPropertyChanged;
 			_applicationService.PropertyChanged += ApplicationServicePropertyChanged;
@@ -418,12 +417,14 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
 			base.Dispose();
 			if (_applicationService != null) {
 				_applicationService.PropertyChanged -= ApplicationServicePropertyChanged;
+				_applicationService.Guardian.CurrentUser.SettingChanged -= CurrentUser_SettingChanged;
 				_applicationService = null;
 			}
 			
 			// The InstrumentService setter raises PropertyChanged while it sets the field to null.
 			if (InstrumentService != null) {
 				_instrumentService.PropertyChanged -= InstrumentService_PropertyChanged;
+				_instrumentService.Cortex.PropertyChanged -= CortexOnPropertyChanged;
 				InstrumentService = null;
 			}
 		}

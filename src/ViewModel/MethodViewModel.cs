@@ -21,7 +21,8 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
         /// </summary>
         public MethodViewModel()
         {
-            // New segments go to the Read collection unless running segments are being edited.
+            // New segments go to DefaultCollection, Read unless set otherwise, while running
+            // segments are not being edited.
             this.DefaultCollection = SegmentCollection.Read;
         }
 
@@ -35,7 +36,7 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
         /// <param name="segment">The input Segment.</param>
         public void AddSegment(Segment segment)
         {
-            ((ITestSupport)Model).AddSegment(segment, ((IRunningTestSupport)Model).IsEditingRunningSegments ? SegmentCollection.Running : SegmentCollection.Read);
+            ((ITestSupport)Model).AddSegment(segment, ((IRunningTestSupport)Model).IsEditingRunningSegments ? SegmentCollection.Running : DefaultCollection);
         }
 
         #endregion

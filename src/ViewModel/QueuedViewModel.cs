@@ -271,7 +271,7 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
             {
                 case FillType.FillDownAndIncrement:
                     if (vm == current)
-                        return;
+                        break;
                     prev = (ITest)(this.Tests.View as System.Windows.Data.CollectionView).GetItemAt(index - 1);
                     // Pan numbers wrap: after MaxPanNumber the next row gets 1, so with a maximum
                     // of 4 the sequence 3,4 continues as 1.

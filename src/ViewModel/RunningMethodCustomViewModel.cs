@@ -119,8 +119,9 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
             {
                 //Log that the apply button was pressed.
                 NotificationService.LogDebugButtonPressMessage("Apply Segment List pressed on Modify Running Method in the Control Panel", false, null);
-                // Unlike CustomViewModel, Apply runs no procedure validation here; CanEdit already
-                // disables the button while any running segment has errors.
+                // Running segments with errors are not applied; editing stays open.
+                if (((IRunningTestSupport)Model).RunningSegmentCollection.Any(x => x.HasErrors))
+                    return;
                 Model.ApplyEdit(SegmentCollection.Running);
             }
             else

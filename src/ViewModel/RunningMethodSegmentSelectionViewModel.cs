@@ -51,9 +51,9 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
             {
                 Collection = collection;
             }
-            else if ((this.Model as IRunningTestSupport).Running.Procedure.Segments.Any(x => x.Type == SegmentType.End))
+            else if (!(this.Model as IRunningTestSupport).Running.Procedure.Segments.Any(x => x.Type == SegmentType.End))
             {
-                // If the running procedure already has an End segment, the list keeps its End
+                // If the running procedure has no End segment yet, the list keeps its End
                 // segments unchanged.
                 Collection = collection;
             }

@@ -226,8 +226,8 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
             }
             // Basic Signal List already defined in Model
             tempProcedure = InstrumentService.GetProcedureOfType(Model.Current.TestType, Model.Current.UpperLimit, Model.Current.LowerLimit);
-            tempProcedure.SignalSection.AddList(InstrumentService.Cortex.GetProcedureSegmentSignals(Model.Current.Procedure.Segments.Select(segment => segment.InstrumentItemSegment).ToList()));
-            tempProcedure.SignalSection.AddList(InstrumentService.GetAccessoryBasedSignals());
+            tempProcedure?.SignalSection.AddList(InstrumentService.Cortex.GetProcedureSegmentSignals(Model.Current.Procedure.Segments.Select(segment => segment.InstrumentItemSegment).ToList()));
+            tempProcedure?.SignalSection.AddList(InstrumentService.GetAccessoryBasedSignals());
 
             DefaultSignalList.Clear();
 
@@ -487,7 +487,7 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
 
                 // Keeps _tempAdditionalSignalList and ExtraSignalCount in step with clicks. This
                 // list, not _completeExtraList, is merged into the saved signals on close.
-                if (signal.Selected == true && Model.Current.Procedure.Signals.Any(item => item.Key != signal.IddEnum))
+                if (signal.Selected == true && !Model.Current.Procedure.Signals.Any(item => item.Key == signal.IddEnum))
                 {
                     _tempAdditionalSignalList.Add(new KeyValuePair<int, string>(signal.IddEnum, InstrumentService.SignalIdToName(signal.IddEnum)));
                     RaisePropertyChanged(nameof(ExtraSignalCount));
@@ -579,7 +579,7 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
 
         public IUiSignal Clone()
         {
-            return new UiSignal(UserString, IddString, IddEnum, Selected);
+            return new UiSignal(UserString, IddString, IddEnum, Selected) { IddString = IddString };
         }
 
         #endregion

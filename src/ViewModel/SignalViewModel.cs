@@ -179,9 +179,9 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
                 foreach (var signal in Signals)
                     signals[signals.IndexOf(signals.FirstOrDefault(p => p.EnumId == signal.EnumId))].SelectedCheckBox = signal.SelectedCheckBox;
 
-                // The label counts the rows shown before the swap, not the new full list.
-                int count = Signals.Count(signal => signal.SelectedCheckBox);
-                GridLabel = $@"{Resources.Signals} [{count} of {Signals.Count}]";
+                // The label counts the ticks carried over out of the new full list.
+                int count = signals.Count(signal => signal.SelectedCheckBox);
+                GridLabel = $@"{Resources.Signals} [{count} of {signals.Count}]";
                 // The swap happens inside the lock so Populate never works on a half-built list.
                 Signals = signals;
             }

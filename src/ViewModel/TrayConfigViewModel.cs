@@ -94,7 +94,8 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
             {
                 // Clone assumes every pan implements ICloneable; a pan that does not throws
                 // InvalidCastException here.
-                origTray.AddRange(Model.Tray.Select(pan => (IThermalPan)((ICloneable)pan).Clone()));
+                if (Model.Tray != null)
+                    origTray.AddRange(Model.Tray.Select(pan => (IThermalPan)((ICloneable)pan).Clone()));
                 _notificationService.LogDebugMessage("Loading Tray File from disk: " + od.FileName);
                 List<IThermalPan> customTray;
                 if (Model.TriosPluginDelegate.LoadTray(out customTray, od.FileName) == false)

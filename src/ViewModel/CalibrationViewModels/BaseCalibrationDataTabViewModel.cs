@@ -132,8 +132,9 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel.CalibrationViewModels
             // the handler before the lists exist.
             Model.PropertyChanged += CalibrationServiceOnPropertyChanged;
 
-            // Only run status and node initialization feed the Set and Unset predicates, so other
-            // property changes are ignored to avoid re-evaluating commands needlessly.
+            // Only run status and node initialization feed the Set, Unset and apply-from-file
+            // predicates, so other property changes are ignored to avoid re-evaluating commands
+            // needlessly.
             InstrumentService.Cortex.PropertyChanged += (sender, args) =>
             {
                 if (args.PropertyName != nameof(InstrumentService.Cortex.ProcedureRunStatus)
@@ -424,11 +425,12 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel.CalibrationViewModels
         }
 
         /// <summary>
-        /// Re-evaluates only Set and Unset on the dispatcher, since only their predicates depend on
-        /// the instrument events.
+        /// Re-evaluates Set, Unset and apply-from-file on the dispatcher, since only their
+        /// predicates depend on the instrument events.
         /// </summary>
         private void AssertCanExecuteChanges()
         {
+            StrongDelegateCommandHelper.ReEvaluateCanExecutCommand(ApplyCalibrationsFromFile, Dispatcher);
             StrongDelegateCommandHelper.ReEvaluateCanExecutCommand(SetCalibration, Dispatcher);
             StrongDelegateCommandHelper.ReEvaluateCanExecutCommand(UnsetCalibration, Dispatcher);
         }

@@ -51,8 +51,7 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel.GDMControl
             GDMFlowControlInput = new ValidatableVariableProperty(0, 500, Model.GetDefaultGdmFlow(), _mercuryVariable.VariableDisplay.Id);
             FlowrateSetCommand = new StrongDelegateCommand<object>(OnFlowrateSet, CanFlowrateSet);
 
-            // These subscriptions are never removed in this class, so the model keeps a reference
-            // to this view model while it is alive.
+            // Dispose removes these subscriptions, releasing this view model from the model.
             Model.Cortex.RealTimeSignalStatusChanged += OnRealTimeSignalStatusChanged;
             Model.Cortex.PropertyChanged += OnCortex_PropertyChanged;
             Model.GDM.PropertyChanged += OnGDM_PropertyChanged;
@@ -178,6 +177,9 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel.GDMControl
         public override void Dispose()
         {
             base.Dispose();
+            Model.Cortex.RealTimeSignalStatusChanged -= OnRealTimeSignalStatusChanged;
+            Model.Cortex.PropertyChanged -= OnCortex_PropertyChanged;
+            Model.GDM.PropertyChanged -= OnGDM_PropertyChanged;
         }
 
         private void OnRealTimeSignalStatusChanged(object sender, EventArgs args)
@@ -198,10 +200,11 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel.GDMControl
 #pragma warning disable CS4014 // Because this call is not awaited, execution of the current method continues before the call is completed
             Task.Factory.StartNew(() =>
             {
-                // Only InstrumentIsBusy affects this screen. All other Cortex properties are
-                // ignored.
+                // Only ProcedureRunStatus and InstrumentIsBusy affect this screen. All other Cortex
+                // properties are ignored.
                 switch (args.PropertyName)
                 {
+                    case nameof(Model.Cortex.ProcedureRunStatus):
                     case nameof(Model.Cortex.InstrumentIsBusy):
                         AssertCanExecuteChanges();
                         break;
