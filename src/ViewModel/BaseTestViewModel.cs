@@ -42,7 +42,7 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
         private void FilterHandler(object sender, FilterEventArgs e)
         {
             // Items that are not ITest keep the default acceptance.
-            if ((e.Item as ITest) is ITest test)
+            if (e.Item is ITest test)
             {
                 e.Accepted = this.OnFilter(test);
             }

@@ -297,8 +297,6 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
 				if (_applicationService.UpgradeIsAvailable && _applicationService.Upgrading == false) {
 					if (_applicationService.Guardian.CurrentUser.IsEnabled(SettingConstants.UpdateFirmwareSetting) &&
 					    _applicationService.IgnoreUpdates == false) {
-						int viewModelHashCode = GetHashCode();
-
 						// Queued through the dispatcher, because the change notification may
 						// arrive off the UI thread.
 						Dispatcher.BeginInvoke((MethodInvoker) (() => {

@@ -46,14 +46,13 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
 
         public bool HandleRequest(IRequest request)
         {
-            bool done = false;
             if (request.Command == "OnCreateNew")
             {
                 this.OnCreateNew(null);
             }
 
             // Always returns false, even after handling "OnCreateNew".
-            return done;
+            return false;
         }
 
         protected override bool OnFilter(ITest test) => test.Status == MercuryTestStatus.Running || test.Status == MercuryTestStatus.Queued;

@@ -50,10 +50,6 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
 
         private void ModelOnPropertyChanged(object sender, PropertyChangedEventArgs propertyChangedEventArgs)
         {
-            if (propertyChangedEventArgs.PropertyName == "IsEditingSegments")
-            {
-                var editing = Model.IsEditingSegments;
-            }
             if (propertyChangedEventArgs.PropertyName == "RunningSegmentCollection")
             {
                 // CanEdit inspects the running segments for errors, so a replaced collection must

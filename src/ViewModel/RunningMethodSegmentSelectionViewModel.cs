@@ -41,11 +41,9 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
         /// </summary>
         public void UpdateCollectionToTestService()
         {
-            // This value is replaced on the next line and is never used.
-            var collection = new ObservableCollection<ISegment>((Model as ITestSupport).SegmentSource);
             // The list comes from the test service's modified segment source, not from
             // SegmentSource.
-            collection = (Model as ICurrenTestSupport).Current.TestService.ModifiedSegmentSource();
+            var collection = (Model as ICurrenTestSupport).Current.TestService.ModifiedSegmentSource();
             // With no running test, the list is left as it is.
             if ((this.Model as IRunningTestSupport).Running == null)
             {

@@ -177,7 +177,7 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
         {
             get => _executionService;
             // Raises the change notification only when the value actually changes.
-            protected set => SetProperty(ref _executionService, value, $"{nameof(ExecutionService)}");
+            protected set => SetProperty(ref _executionService, value, nameof(ExecutionService));
         }
 
         #endregion Properties

@@ -340,8 +340,7 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
             // select-none to select-all cycle can restore them. It must be reset at the end of the
             // method.
             _toggleInProcess = true;
-            string argument = (string)arg;
-            switch (argument)
+            switch ((string)arg)
             {
                 case "Modulation":
                     // The three preset groups act only when the user level is not Service. At

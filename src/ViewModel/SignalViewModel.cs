@@ -138,8 +138,8 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
 
         private void CortexOnRealTimeSignalStatusChanged(object sender, EventArgs eventArgs)
         {
-            if(sender is MercuryRealTimeSignalsStatus)
-                Task.Factory.StartNew(()=>Populate(sender as MercuryRealTimeSignalsStatus));
+            if(sender is MercuryRealTimeSignalsStatus status)
+                Task.Factory.StartNew(()=>Populate(status));
         }
 
         private void OnShowAll(object arg)
@@ -164,11 +164,11 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
                     if (_signalsService.ContainsKey(instrumentType, t))
                     {
                         var variable = _signalsService.Find(instrumentType, t);
-                        s = new Signal(_signalsService.Find(instrumentType, t).Description, variable.ToString(), variable.Units, true, t,
+                        s = new Signal(variable.Description, variable.ToString(), variable.Units, true, t,
                         $@"{Model.GetSignalEnumToString(t)} {t}", false);
                     }
                     else
-                        s = new Signal(Model.GetSignalEnumToString(t), string.Format($@"0.0"), @"?", true, t, t.ToString(CultureInfo.InvariantCulture), false);
+                        s = new Signal(Model.GetSignalEnumToString(t), @"0.0", @"?", true, t, t.ToString(CultureInfo.InvariantCulture), false);
 
                     signals.Add(s);
                     s.PropertyChanged += OnSignalChanged;
@@ -450,7 +450,7 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
                     }
                     else
                     {
-                        Signal s = new Signal(Model.GetSignalEnumToString(item), string.Format(@"0.0"), @"?", true, item,
+                        Signal s = new Signal(Model.GetSignalEnumToString(item), @"0.0", @"?", true, item,
                             item.ToString(CultureInfo.InvariantCulture), true);
                         signals.Add(s);
                         s.PropertyChanged += OnSignalChanged;
@@ -539,10 +539,10 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
                         {
                             var variable = _signalsService.Find(instrumentType, t);
                             double value = 0.0;
-                            _signalsService.Converter.ToDisplay(_signalsService.Find(instrumentType, t), ref value);
+                            _signalsService.Converter.ToDisplay(variable, ref value);
 
-                            Signal s = new Signal(_signalsService.Find(instrumentType, t).Description,
-                                variable.ToString(), _signalsService.Find(instrumentType, t).Units, true, t,
+                            Signal s = new Signal(variable.Description,
+                                variable.ToString(), variable.Units, true, t,
                                 $@"{Model.GetSignalEnumToString(t)} {t}", true);
 
                             signals.Add(s);
@@ -553,7 +553,7 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
                     }
                     
                     {
-                        Signal s = new Signal(Model.GetSignalEnumToString(t), string.Format("0.0"), "?", true, t,
+                        Signal s = new Signal(Model.GetSignalEnumToString(t), "0.0", "?", true, t,
                             t.ToString(CultureInfo.InvariantCulture), true);
                         signals.Add(s);
                         s.PropertyChanged += OnSignalChanged;

@@ -41,7 +41,6 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
             var uri = new Uri("/MercuryCommonViews;component/Resources/StatusIdle.png",
                     UriKind.RelativeOrAbsolute);
             var bitimg = new BitmapImage();
-            bitimg = new BitmapImage();
             bitimg.BeginInit();
             bitimg.UriSource = uri;
             bitimg.EndInit();
