@@ -217,7 +217,6 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
         /// </summary>
         public void FillField(string field, Test selected, FillType fill)
         {
-            Test currentTest = selected;
             int index = 0;
             object value;
             // Finds the selected row's position in the view; if it is not found, index ends up
@@ -228,10 +227,10 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
                 else index++;
             }
 
-            if (currentTest == null) return;
+            if (selected == null) return;
             try
             {
-                value = selected.GetObject(currentTest, field);
+                value = selected.GetObject(selected, field);
             }
             catch
             {
@@ -242,7 +241,7 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
             if (cv == null) return;
 
             int rowCount = cv.Count;
-            int enumerator = 0;
+            int panNumber = 0;
             int limit;
             int startLimit;
 
@@ -265,21 +264,21 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
                 case FillType.FillDownAndIncrement:
                     // The increment fills need a numeric value; Convert.ToInt32 throws if the
                     // field's value cannot be converted.
-                    enumerator = Convert.ToInt32(value);
+                    panNumber = Convert.ToInt32(value);
                     // Clamps the starting number to the range 0 to MaxPanNumber. With a
                     // MaxPanNumber of 50, 60 becomes 50 and -3 becomes 0.
-                    value = Math.Max(Math.Min(enumerator, Model.InstrumentService.MaxPanNumber), 0);
+                    value = Math.Max(Math.Min(panNumber, Model.InstrumentService.MaxPanNumber), 0);
                     // The loop starts at the selected row itself, so the first row is given the
                     // clamped value and every later row is numbered from the row before it.
                     startLimit = index;
                     limit = rowCount;
                     break;
                 case FillType.FillUpAndDecrement:
-                    enumerator = Convert.ToInt32(value);
+                    panNumber = Convert.ToInt32(value);
                     // Subtracts the row's position from the selected value, so a value of 5 at
                     // index 3 gives 2, clamped to 0 through MaxPanNumber.
-                    enumerator -= index;
-                    value = Math.Max(Math.Min( Math.Abs(enumerator), Model.InstrumentService.MaxPanNumber), 0);
+                    panNumber -= index;
+                    value = Math.Max(Math.Min( Math.Abs(panNumber), Model.InstrumentService.MaxPanNumber), 0);
                     limit = 0;
                     startLimit = index;
                     break;
@@ -304,7 +303,7 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
                 for (int i = startLimit; i < limit; i++)
                 {
                     ModifyTest(i, field, value, selected, fill);
-                    enumerator++;
+                    panNumber++;
                 }
             }
         }
@@ -313,21 +312,21 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
         /// Applies one fill step to the row at index in the view. IsBeingReadFromDisk stays set
         /// during the field write and validation, and each changed test is given a new ProcedureId.
         /// </summary>
-        private void ModifyTest(int index, string field, object test, Test current, FillType fill)
+        private void ModifyTest(int index, string field, object value, Test current, FillType fill)
         {
-            var selected = (Tests.View as CollectionView).GetItemAt(index) as ITest;
-            if (selected.Status == MercuryTestStatus.Running)
+            var row = (Tests.View as CollectionView).GetItemAt(index) as ITest;
+            if (row.Status == MercuryTestStatus.Running)
                 return;
 
-            selected.IsBeingReadFromDisk = true;
-            current.SetObject(selected, field, test);
+            row.IsBeingReadFromDisk = true;
+            current.SetObject(row, field, value);
             
             // Whenever TestType is filled, every target row's procedure is copied from the
             // selected test's procedure, whatever the type.
-            if (field == "TestType" && selected != current)
+            if (field == "TestType" && row != current)
             {
                 // Starting from receiver model, so... "copy from" property to model
-                selected.Procedure.CopyFrom(current.Procedure);
+                row.Procedure.CopyFrom(current.Procedure);
             }
 
             ITest preTest;
@@ -337,13 +336,13 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
                     {
                         // The selected row keeps the clamped value; only the rows after it are
                         // renumbered.
-                        if (selected == current)
+                        if (row == current)
                             break;
 
                         preTest = (Tests.View as CollectionView).GetItemAt(index - 1) as ITest;
                         // Each row gets the number of the row above it plus one, wrapping to 1
                         // after MaxPanNumber. With a maximum of 50, a row under 50 becomes 1.
-                        selected.SamplePanNumber = (preTest.SamplePanNumber == Model.InstrumentService.MaxPanNumber) ? 1 : preTest.SamplePanNumber + 1;
+                        row.SamplePanNumber = (preTest.SamplePanNumber == Model.InstrumentService.MaxPanNumber) ? 1 : preTest.SamplePanNumber + 1;
                         break;
                     }
                 case FillType.FillUpAndDecrement:
@@ -351,14 +350,14 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
                         // Walking upward, each row gets the number of the row below it minus one,
                         // wrapping from 1 back to MaxPanNumber.
                         preTest = (Tests.View as CollectionView).GetItemAt(index + 1) as ITest;
-                        selected.SamplePanNumber = (preTest.SamplePanNumber == 1) ? Model.InstrumentService.MaxPanNumber : preTest.SamplePanNumber - 1;
+                        row.SamplePanNumber = (preTest.SamplePanNumber == 1) ? Model.InstrumentService.MaxPanNumber : preTest.SamplePanNumber - 1;
                         break;
                     }
             }
 
-            selected.ValidateTest();
-            selected.IsBeingReadFromDisk = false;
-            selected.ProcedureId = Guid.NewGuid();
+            row.ValidateTest();
+            row.IsBeingReadFromDisk = false;
+            row.ProcedureId = Guid.NewGuid();
         }
 
         #endregion Method

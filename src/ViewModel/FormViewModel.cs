@@ -381,24 +381,24 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
 		private string GetTitleString()
 		{
 			var list = Model.GetListFilteredTests(Model.FilterType);
-			ITest runA = null;
+			ITest currentRun = null;
 
 			// If several tests are marked current, the last one wins.
 			foreach (var run in list.Where(run => run.IsCurrent)) {
-				runA = run;
+				currentRun = run;
 			}
 
-			if (runA == null) {
+			if (currentRun == null) {
 				return "";
 			}
 
 			switch (Model.FilterType) {
 				case FilterType.Design:
-					return string.Format(Resources.RunInDesignQueue, list.IndexOf(runA) + 1);
+					return string.Format(Resources.RunInDesignQueue, list.IndexOf(currentRun) + 1);
 				case FilterType.Running:
-					return string.Format(Resources.RunInRunningQueue, list.IndexOf(runA) + 1);
+					return string.Format(Resources.RunInRunningQueue, list.IndexOf(currentRun) + 1);
 				case FilterType.Incomplete:
-					return string.Format(Resources.RunInIncompleteQueue, list.IndexOf(runA) + 1);
+					return string.Format(Resources.RunInIncompleteQueue, list.IndexOf(currentRun) + 1);
 				default:
 					return "";
 			}

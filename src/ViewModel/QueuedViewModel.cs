@@ -154,13 +154,12 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
         /// </summary>
         public void FillField(string field, Test selected, FillType fill)
         {
-            Test origSelected = selected;
             int selectedIndex = 0;
             // Finds the selected row's position in the filtered, sorted view, because fill ranges
             // are view indexes, not model indexes.
-            foreach (var vm in this.Tests.View)
+            foreach (var row in this.Tests.View)
             {
-                if ((Test) vm == selected)
+                if ((Test) row == selected)
                 {
                     break;
                 }
@@ -168,7 +167,7 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
                 selectedIndex++;
             }
 
-            if (origSelected == null)
+            if (selected == null)
             {
                 return;
             }
@@ -176,7 +175,7 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
             object value;
             try
             {
-                value = selected.GetObject(origSelected, field);
+                value = selected.GetObject(selected, field);
             }
             catch
             {
@@ -184,7 +183,7 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
             }
 
             int numItems = (this.Tests.View as System.Windows.Data.CollectionView).Count;
-            int valInt = 0;
+            int panNumber = 0;
             int start;
             int end;
 
@@ -203,18 +202,18 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
                     end = numItems;
                     break;
                 case FillType.FillDownAndIncrement:
-                    valInt = Convert.ToInt32(value);
+                    panNumber = Convert.ToInt32(value);
                     // Pan number is clamped to 0..MaxPanNumber. Filling down starts at the
                     // selected row itself, which ModifyTest skips for the increment.
-                    value = Math.Max(Math.Min(valInt, this.Model.InstrumentService.MaxPanNumber), 0);
+                    value = Math.Max(Math.Min(panNumber, this.Model.InstrumentService.MaxPanNumber), 0);
                     start = selectedIndex;
                     end = numItems;
                     break;
                 case FillType.FillUpAndDecrement:
-                    valInt = Convert.ToInt32(value);
+                    panNumber = Convert.ToInt32(value);
                     // Example: value 10 at view index 3 gives 7.
-                    valInt = valInt - selectedIndex;
-                    value = Math.Max(Math.Min(Math.Abs(valInt), this.Model.InstrumentService.MaxPanNumber), 0);
+                    panNumber = panNumber - selectedIndex;
+                    value = Math.Max(Math.Min(Math.Abs(panNumber), this.Model.InstrumentService.MaxPanNumber), 0);
                     end = 0;
                     start = selectedIndex;
                     break;
@@ -228,15 +227,15 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
                 for (int i = start; i >= end; i--)
                 {
                     if (i != start)
-                        this.ModifyTest(i, field, value, origSelected, fill);
+                        this.ModifyTest(i, field, value, selected, fill);
                 }
             }
             else
             {
                 for (int i = start; i < end; i++)
                 {
-                    this.ModifyTest(i, field, value, origSelected, fill);
-                    valInt++;
+                    this.ModifyTest(i, field, value, selected, fill);
+                    panNumber++;
                 }
             }
         }
@@ -245,23 +244,23 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
         /// Running tests are never changed; pan stepping reads the neighbouring row that was set in
         /// the previous iteration.
         /// </summary>
-        private void ModifyTest(int index, string field, object test, Test current, FillType fill)
+        private void ModifyTest(int index, string field, object value, Test current, FillType fill)
         {
-            ITest vm = (ITest)(this.Tests.View as System.Windows.Data.CollectionView).GetItemAt(index);
-            if (vm.Status == MercuryTestStatus.Running)
+            ITest row = (ITest)(this.Tests.View as System.Windows.Data.CollectionView).GetItemAt(index);
+            if (row.Status == MercuryTestStatus.Running)
             {
                 return;
             }
 
             // Prevent calculations while loading so that the calculated values loaded from the file are preserved
-            vm.IsBeingReadFromDisk = true;
-            current.SetObject(vm, field, test);
+            row.IsBeingReadFromDisk = true;
+            current.SetObject(row, field, value);
 
             //If we are changing the method type, we need to be certain to set the procedure to match
-            if ((field == "TestType") && (vm != current))
+            if ((field == "TestType") && (row != current))
             {
                 //Take the Procedure from the selected and copy it into the found Procedure instance
-                ((IDeepCopyableFrom) vm.Procedure).CopyFrom(current.Procedure);
+                ((IDeepCopyableFrom) row.Procedure).CopyFrom(current.Procedure);
             }
 
             ITest prev;
@@ -269,18 +268,18 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
             switch (fill)
             {
                 case FillType.FillDownAndIncrement:
-                    if (vm == current)
+                    if (row == current)
                         break;
                     prev = (ITest)(this.Tests.View as System.Windows.Data.CollectionView).GetItemAt(index - 1);
                     // Pan numbers wrap: after MaxPanNumber the next row gets 1, so with a maximum
                     // of 4 the sequence 3,4 continues as 1.
                     if (prev.SamplePanNumber == this.Model.InstrumentService.MaxPanNumber)
                     {
-                        vm.SamplePanNumber = 1;
+                        row.SamplePanNumber = 1;
                     }
                     else
                     {
-                        vm.SamplePanNumber = prev.SamplePanNumber + 1;
+                        row.SamplePanNumber = prev.SamplePanNumber + 1;
                     }
 
                     break;
@@ -289,19 +288,19 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
                     // When stepping upward, pan 1 wraps back to MaxPanNumber.
                     if (prev.SamplePanNumber == 1)
                     {
-                        vm.SamplePanNumber = this.Model.InstrumentService.MaxPanNumber;
+                        row.SamplePanNumber = this.Model.InstrumentService.MaxPanNumber;
                     }
                     else
                     {
-                        vm.SamplePanNumber = prev.SamplePanNumber - 1;
+                        row.SamplePanNumber = prev.SamplePanNumber - 1;
                     }
 
                     break;
             }
 
-            vm.ValidateTest();
-            vm.IsBeingReadFromDisk = false;
-            vm.ProcedureId = Guid.NewGuid();
+            row.ValidateTest();
+            row.IsBeingReadFromDisk = false;
+            row.ProcedureId = Guid.NewGuid();
         }
 
         public event EventHandler AbandonEdits;
@@ -384,11 +383,11 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
             this.Model.FilterType = FilterType.Scheduled;
             this.Model.CreateClear(1); //this creates and adds a new test to the scheduling queue - we are editing the Running queue, not creating a scheduled test
             // Every queued test is selected, not only the new one.
-            foreach (ITest vm in this.Model.Tests)
+            foreach (ITest test in this.Model.Tests)
             {
-                if (vm.Status == MercuryTestStatus.Queued)
+                if (test.Status == MercuryTestStatus.Queued)
                 {
-                    vm.IsSelected = true;
+                    test.IsSelected = true;
                 }
             }
         }

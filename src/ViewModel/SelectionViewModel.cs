@@ -75,11 +75,11 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
                                                             && currentCortexNode.
                                                                ProcedureRunStatus == MercuryProcedureRunStatus.None)
                                                         {
-                                                            var activeRegion = _regionManager.Regions["GeneralRegion"].ActiveViews.FirstOrDefault();
+                                                            var activeView = _regionManager.Regions["GeneralRegion"].ActiveViews.FirstOrDefault();
                                                             // Identifies the active view by comparing its type
                                                             // name as a string; renaming or moving
                                                             // RunningMethodView would stop this match.
-                                                            if (activeRegion != null && activeRegion.ToString() == "CalroVex.MercuryCommonViews.Views.RunningMethodView")
+                                                            if (activeView != null && activeView.ToString() == "CalroVex.MercuryCommonViews.Views.RunningMethodView")
                                                             {
                                                                 Dispatcher.BeginInvoke((Action)(() => Navigate("GeneralView")));
                                                             }
@@ -94,9 +94,9 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
                                                 // General view.
                                                 if (state == InstrumentConnectionState.Disconnected)
                                                 {
-                                                    var info = _regionManager.Regions["GeneralRegion"].ActiveViews;
+                                                    var activeViews = _regionManager.Regions["GeneralRegion"].ActiveViews;
 
-                                                    if (info.FirstOrDefault() != null)
+                                                    if (activeViews.FirstOrDefault() != null)
                                                     {
                                                         Dispatcher.BeginInvoke((Action)(()=>Navigate("GeneralView")));
                                                     }

@@ -159,16 +159,16 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
 
             lock (_instrumentSignalsLock)
             {
-                foreach (var t in _instSignalList)
+                foreach (var signalId in _instSignalList)
                 {
-                    if (_signalsService.ContainsKey(instrumentType, t))
+                    if (_signalsService.ContainsKey(instrumentType, signalId))
                     {
-                        var variable = _signalsService.Find(instrumentType, t);
-                        s = new Signal(variable.Description, variable.ToString(), variable.Units, true, t,
-                        $@"{Model.GetSignalEnumToString(t)} {t}", false);
+                        var variable = _signalsService.Find(instrumentType, signalId);
+                        s = new Signal(variable.Description, variable.ToString(), variable.Units, true, signalId,
+                        $@"{Model.GetSignalEnumToString(signalId)} {signalId}", false);
                     }
                     else
-                        s = new Signal(Model.GetSignalEnumToString(t), @"0.0", @"?", true, t, t.ToString(CultureInfo.InvariantCulture), false);
+                        s = new Signal(Model.GetSignalEnumToString(signalId), @"0.0", @"?", true, signalId, signalId.ToString(CultureInfo.InvariantCulture), false);
 
                     signals.Add(s);
                     s.PropertyChanged += OnSignalChanged;
@@ -191,8 +191,8 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
             if (_lastUsedList != null)
             {
                 _lastUsedList.Clear();
-                foreach (var s1 in Signals)
-                    _lastUsedList.Add(new Signal(s1.Name, "0.000", "", s1.Visible, s1.EnumId, "", s1.SelectedCheckBox));
+                foreach (var signal in Signals)
+                    _lastUsedList.Add(new Signal(signal.Name, "0.000", "", signal.Visible, signal.EnumId, "", signal.SelectedCheckBox));
             }
         }
 
@@ -256,13 +256,13 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
         {
             // Iterates over a snapshot so the loop is not broken if Signals is replaced or changed
             // while this runs on a worker thread; the index still addresses the live Signals.
-            ObservableCollection<ISignal> isignals = new ObservableCollection<ISignal>(Signals);
+            ObservableCollection<ISignal> snapshot = new ObservableCollection<ISignal>(Signals);
             var instrumentType = Model.GetInstrumentType;
             lock(_instrumentSignalsLock)
             {
-                foreach (var signal in isignals)
+                foreach (var signal in snapshot)
                 {
-                    int i = isignals.IndexOf(signal);
+                    int i = snapshot.IndexOf(signal);
 
                     if (signal.EnumId < 0)
                     {
@@ -486,8 +486,8 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
             Signals = signals;
             // The restore point starts as the loaded selection.
             _lastUsedList = new ObservableCollection<ISignal>(Signals);
-            int count1 = Signals.Count(signal => signal.SelectedCheckBox);
-            GridLabel = $@"{Resources.Signals} [{count1} of {_instSignalList.Count + _remainingTimeSignals.Count}]";
+            int selectedCount = Signals.Count(signal => signal.SelectedCheckBox);
+            GridLabel = $@"{Resources.Signals} [{selectedCount} of {_instSignalList.Count + _remainingTimeSignals.Count}]";
         }
 
         /// <summary>
@@ -508,13 +508,13 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
 
             using(FileStream fs = File.Create(fullPath))
             {
-                BinaryWriter w = new BinaryWriter(fs);
-                w.Write(Signals.Count);
+                BinaryWriter writer = new BinaryWriter(fs);
+                writer.Write(Signals.Count);
 
                 foreach (var signal in Signals)
-                    w.Write(signal.EnumId);
+                    writer.Write(signal.EnumId);
 
-                w.Close();
+                writer.Close();
                 fs.Close();
             }
         }
@@ -531,19 +531,19 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
 
             lock (_instrumentSignalsLock)
             {
-                foreach (var t in _instSignalList)
+                foreach (var signalId in _instSignalList)
                 {
-                    if (_signalsService.ContainsKey(instrumentType, t))
+                    if (_signalsService.ContainsKey(instrumentType, signalId))
                     {
                         try
                         {
-                            var variable = _signalsService.Find(instrumentType, t);
+                            var variable = _signalsService.Find(instrumentType, signalId);
                             double value = 0.0;
                             _signalsService.Converter.ToDisplay(variable, ref value);
 
                             Signal s = new Signal(variable.Description,
-                                variable.ToString(), variable.Units, true, t,
-                                $@"{Model.GetSignalEnumToString(t)} {t}", true);
+                                variable.ToString(), variable.Units, true, signalId,
+                                $@"{Model.GetSignalEnumToString(signalId)} {signalId}", true);
 
                             signals.Add(s);
                             s.PropertyChanged += OnSignalChanged;
@@ -553,8 +553,8 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
                     }
                     
                     {
-                        Signal s = new Signal(Model.GetSignalEnumToString(t), "0.0", "?", true, t,
-                            t.ToString(CultureInfo.InvariantCulture), true);
+                        Signal s = new Signal(Model.GetSignalEnumToString(signalId), "0.0", "?", true, signalId,
+                            signalId.ToString(CultureInfo.InvariantCulture), true);
                         signals.Add(s);
                         s.PropertyChanged += OnSignalChanged;
                     }

@@ -101,11 +101,11 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
             var tokens = arg as IList;
             if (arg != null)
             {
-                foreach (object tokenstr in tokens)
+                foreach (object token in tokens)
                 {
                     // Each selected name becomes "<NAME>" with spaces removed and upper-cased, so
                     // "Sample Name" is appended as "<SAMPLENAME>".
-                    tokenString = tokenString + "<" + tokenstr.ToString().Replace(" ", "").ToUpper() + ">";
+                    tokenString = tokenString + "<" + token.ToString().Replace(" ", "").ToUpper() + ">";
                 }
                 ((ICurrenTestSupport)Model).Current.Tokens += tokenString;
             }

@@ -69,24 +69,24 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
 
         private void OnSaveToDisk(object arg)
         {
-            var sd = new System.Windows.Forms.SaveFileDialog
+            var saveDialog = new System.Windows.Forms.SaveFileDialog
             {
                 FileName = "Tray",
                 DefaultExt = ".thermaltray",
                 Filter = "Tray files (.thermaltray)|*.thermaltray"
             };
-            if (sd.ShowDialog() == DialogResult.OK)
+            if (saveDialog.ShowDialog() == DialogResult.OK)
             {
-                _notificationService.LogDebugMessage("Tray file saved to disk: " + sd.FileName);
-                Model.TriosPluginDelegate.SaveTray(Model.Tray, sd.FileName);
+                _notificationService.LogDebugMessage("Tray file saved to disk: " + saveDialog.FileName);
+                Model.TriosPluginDelegate.SaveTray(Model.Tray, saveDialog.FileName);
             }
         }
 
         private void OnLoadFromDisk(object arg)
         {
-            var od = new Microsoft.Win32.OpenFileDialog();
-            od.Filter = "Tray files (.thermaltray)|*.thermaltray";
-            var result = od.ShowDialog();
+            var openDialog = new Microsoft.Win32.OpenFileDialog();
+            openDialog.Filter = "Tray files (.thermaltray)|*.thermaltray";
+            var result = openDialog.ShowDialog();
             // The current tray is cloned before loading, so a failed load can put back the layout
             // that was showing.
             var origTray = new List<IThermalPan>();
@@ -96,9 +96,9 @@ namespace CalroVex.MercuryCommonViewModels.ViewModel
                 // InvalidCastException here.
                 if (Model.Tray != null)
                     origTray.AddRange(Model.Tray.Select(pan => (IThermalPan)((ICloneable)pan).Clone()));
-                _notificationService.LogDebugMessage("Loading Tray File from disk: " + od.FileName);
+                _notificationService.LogDebugMessage("Loading Tray File from disk: " + openDialog.FileName);
                 List<IThermalPan> customTray;
-                if (Model.TriosPluginDelegate.LoadTray(out customTray, od.FileName) == false)
+                if (Model.TriosPluginDelegate.LoadTray(out customTray, openDialog.FileName) == false)
                 {
                     // A failed load restores the cloned pans, not the original objects.
                     Model.Tray = origTray;

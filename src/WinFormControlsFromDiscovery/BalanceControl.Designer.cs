@@ -75,10 +75,10 @@ namespace CalroVex.MercuryCommonViewModels.WinFormControlsFromDiscovery
             {
                 foreach (object obj in this.ultraGauge1.Annotations)
                 {
-                    BoxAnnotation seg = obj as BoxAnnotation;
-                    if (seg != null)
+                    BoxAnnotation annotation = obj as BoxAnnotation;
+                    if (annotation != null)
                     {
-                        seg.Label.Font = new Font(seg.Label.Font, FontStyle.Regular);
+                        annotation.Label.Font = new Font(annotation.Label.Font, FontStyle.Regular);
                     }
                 }
             }

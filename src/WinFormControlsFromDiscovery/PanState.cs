@@ -73,12 +73,12 @@ namespace CalroVex.MercuryCommonViewModels.WinFormControlsFromDiscovery
             {
                 // Any value other than Unchecked selects the pan, so Indeterminate counts as
                 // selected.
-                Selectedstate newS = Selectedstate.Selected;
+                Selectedstate newState = Selectedstate.Selected;
                 if(value == CheckState.Unchecked)
-                    newS = Selectedstate.UnSelected;
+                    newState = Selectedstate.UnSelected;
 
-                if (SelectedState != newS)
-                    SelectedState = newS;
+                if (SelectedState != newState)
+                    SelectedState = newState;
             }
         }
 
