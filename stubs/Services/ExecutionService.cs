@@ -10,6 +10,7 @@ using System.Windows.Input;
 using CalroVex.InstrumentSupport;
 using CalroVex.MercuryCommonTestService;
 using CalroVex.MercuryCommonTestService.Model;
+using CalroVex.PrismUtility;
 
 namespace CalroVex.MercuryCommonExecutionService
 {
@@ -50,7 +51,7 @@ namespace CalroVex.MercuryCommonExecutionService
 
         public ExecutionService()
         {
-            Skip = new SkipCommand(this);
+            Skip = new StrongDelegateCommand<object>(_ => EndCurrentSegment(), _ => CurrentSegment != null);
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
@@ -67,7 +68,7 @@ namespace CalroVex.MercuryCommonExecutionService
             private set
             {
                 Set(ref _currentSegment, value);
-                ((SkipCommand)Skip).RaiseCanExecuteChanged();
+                Skip.ReEvaluateCanExecutCommand(null);
             }
         }
 
@@ -125,25 +126,6 @@ namespace CalroVex.MercuryCommonExecutionService
 
             field = value;
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
-        }
-
-        /// <summary>Ends the current segment; can run while there is one.</summary>
-        private class SkipCommand : ICommand
-        {
-            private readonly ExecutionService _service;
-
-            public SkipCommand(ExecutionService service)
-            {
-                _service = service;
-            }
-
-            public event EventHandler CanExecuteChanged;
-
-            public bool CanExecute(object parameter) => _service.CurrentSegment != null;
-
-            public void Execute(object parameter) => _service.EndCurrentSegment();
-
-            public void RaiseCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 }
